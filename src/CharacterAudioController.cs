@@ -1,0 +1,29 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Adds two footstep events per run cycle in Start. The events call PlayFootStep on this object.
+/// </summary>
+public class CharacterAudioController : MonoBehaviour {
+    public List<AudioClip> walkSounds = new List<AudioClip>();
+
+    public void Start() {
+        AnimationEvent footStepEvent = new AnimationEvent();
+        footStepEvent.functionName = "PlayFootStep";          
+        footStepEvent.time = 0.17f; 
+        // AddEvent changes the shared clip, so every object using this clip gets these events.
+        animation["Run"].clip.AddEvent(footStepEvent);
+
+        AnimationEvent footStepEvent2 = new AnimationEvent();
+        footStepEvent2.functionName = "PlayFootStep";          
+        footStepEvent2.time = 0.53f;  
+        animation["Run"].clip.AddEvent(footStepEvent2);
+    }
+
+    public void PlayFootStep() {
+        // The int overload excludes the upper bound, so every index is valid. An empty list throws
+        // on the indexer.
+        int randomSound = Random.Range(0, walkSounds.Count);
+        AudioSource.PlayClipAtPoint(walkSounds[randomSound], transform.position);
+    }
+}
