@@ -1,0 +1,88 @@
+// The start: it does the Unity player's part. It builds the scene it is asked for, runs frames paced at
+// 60 a second, takes mouse and keyboard from a command script on standard input, and prints what the
+// screen shows.
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+namespace Example {
+	public static class Program {
+		public static int Main(string[] args) {
+			if (args.Length != 1) {
+				Console.Error.WriteLine("usage: dotnet run --project example -- SCENE < script");
+				return 2;
+			}
+			Runner runner = new Runner(args[0], true);
+			string line;
+			while ((line = Console.ReadLine()) != null) { runner.Run(line); }
+			runner.Quit();
+			return 0;
+		}
+	}
+
+	/// <summary>Runs a scene and the command-script words against it.</summary>
+	public class Runner {
+		readonly bool paced;
+		readonly Stopwatch clock = Stopwatch.StartNew();
+		long frames;
+
+		public Runner(string scene, bool paced) {
+			this.paced = paced;
+			Prefabs.Build();
+			Scene.builder = Scenes.Build;
+			Scene.Reset();
+			Scene.Load(scene);
+		}
+
+		public void Frames(int n) {
+			for (int i = 0; i < n; i++) {
+				Scene.Frame();
+				frames++;
+				if (paced) {
+					long wait = frames * 1000 / 60 - clock.ElapsedMilliseconds;
+					if (wait > 0) { Thread.Sleep((int)wait); }
+				}
+			}
+		}
+
+		/// <summary>One line of a command script.</summary>
+		public void Run(string line) {
+			string[] w = line.Trim().Split(' ', 2);
+			string rest = w.Length > 1 ? w[1] : "";
+			string[] a = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+			switch (w[0]) {
+				case "": case "#": break;
+				case "frames": Frames(int.Parse(a[0])); break;
+				case "click": Input.MouseDown(F(a[0]), F(a[1]), 0); Frames(1); Input.MouseUp(F(a[0]), F(a[1]), 0); Frames(1); break;
+				case "down": Input.MouseDown(F(a[0]), F(a[1]), a.Length > 2 ? int.Parse(a[2]) : 0); Frames(1); break;
+				case "move": Input.MouseMove(F(a[0]), F(a[1])); Frames(1); break;
+				case "up": Input.MouseUp(F(a[0]), F(a[1]), a.Length > 2 ? int.Parse(a[2]) : 0); Frames(1); break;
+				case "key": Input.Press(Key(a[0])); Frames(1); Input.Release(Key(a[0])); Frames(1); break;
+				case "hold": Input.Press(Key(a[0])); Frames(int.Parse(a[1])); Input.Release(Key(a[0])); Frames(1); break;
+				case "type": foreach (char c in rest) { Input.Type(c); } Frames(1); break;
+				case "scroll": Input.Scroll(F(a[0])); Frames(1); break;
+				case "screen": Console.Write(Screen()); break;
+				default: Console.WriteLine("unknown command: " + line); break;
+			}
+		}
+
+		static float F(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+		static KeyCode Key(string s) { return (KeyCode)Enum.Parse(typeof(KeyCode), s, true); }
+
+		/// <summary>What the last frame drew, and each TextMesh's text with its world position.</summary>
+		public static string Screen() {
+			StringWriter o = new StringWriter();
+			o.WriteLine("screen " + Application.loadedLevelName + " frame " + Time.frameCount);
+			foreach (string control in GUI.LastFrame) { o.WriteLine("  " + control); }
+			foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType(typeof(TextMesh))) {
+				o.WriteLine("  text \"" + t.text + "\" at " + t.transform.position);
+			}
+			return o.ToString();
+		}
+
+		public void Quit() { Scene.Quit(); }
+	}
+}
