@@ -31,6 +31,8 @@ namespace Example {
 
 		public Runner(string scene, bool paced) {
 			this.paced = paced;
+			// A desktop has a Documents folder, where the scripts keep their maps.
+			Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Documents"));
 			Prefabs.Build();
 			Scene.builder = Scenes.Build;
 			Scene.Reset();
@@ -79,6 +81,22 @@ namespace Example {
 			foreach (string control in GUI.LastFrame) { o.WriteLine("  " + control); }
 			foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType(typeof(TextMesh))) {
 				o.WriteLine("  text \"" + t.text + "\" at " + t.transform.position);
+			}
+			if (Camera.main != null) { o.WriteLine("  camera at " + Camera.main.transform.position); }
+			// The world: the level's objects and the players, and how many wall tiles stand.
+			int walls = 0;
+			foreach (GameObject go in UnityEngine.Object.FindObjectsOfType(typeof(GameObject))) {
+				if (go.name.StartsWith("Center (")) { walls++; }
+			}
+			if (walls > 0) { o.WriteLine("  walls " + walls); }
+			foreach (LevelObject lo in UnityEngine.Object.FindObjectsOfType(typeof(LevelObject))) {
+				Renderer r = lo.GetComponent<Renderer>();
+				string look = r == null ? "" : (r.enabled ? "" : " hidden") + (r.sharedMaterial.color.r == 1 && r.sharedMaterial.color.b == 1 ? "" : r.sharedMaterial.color.b == 1 ? " blue" : " red");
+				bool placed = lo.transform.parent != null && lo.transform.parent.name == "Tile Container";
+				o.WriteLine("  " + (placed ? "object" : "ghost") + " \"" + lo.levelObjectName + "\" tile (" + lo.tileCoordinateX + "," + lo.tileCoordinateY + ") at " + lo.transform.position + look);
+			}
+			foreach (global::Player p in UnityEngine.Object.FindObjectsOfType(typeof(global::Player))) {
+				o.WriteLine("  player \"" + p.name + "\" at " + p.transform.position + " " + p.characterState);
 			}
 			return o.ToString();
 		}

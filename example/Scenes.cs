@@ -9,6 +9,7 @@ namespace Example {
 			switch (scene) {
 				case "MainMenu": new GameObject("MainMenu").AddComponent<MainMenu>(); break;
 				case "NewLobby": NewLobby(); break;
+				case "LevelEditor": LevelEditor(); break;
 				default: Console.WriteLine("no scene " + scene); break;
 			}
 		}
@@ -26,6 +27,61 @@ namespace Example {
 			lobby.websiteButtons = Prefabs.Pair("btn_website", 64, 64);
 			lobby.helpButtons = Prefabs.Pair("btn_help", 64, 64);
 			lobby.triangleLogo = Prefabs.Texture("logo_triangle", 420, 80);
+		}
+
+		/// <summary>The camera looks along -z at the middle of a 12x12 level, which fills the view below the menu bar.</summary>
+		static void MainCamera() {
+			GameObject go = new GameObject("Main Camera");
+			go.tag = "MainCamera";
+			go.AddComponent<Camera>();
+			CameraController controller = go.AddComponent<CameraController>();
+			controller.cameraDistance = 12;
+			controller.cameraHeight = 3;
+			controller.camOffset = 1;
+			go.transform.position = new Vector3(-11, 13, 25);
+			go.transform.rotation = Quaternion.Euler(0, 180, 0);
+		}
+
+		/// <summary>The object "Level" with its pieces, and "LevelLoader" beside it.</summary>
+		static LevelLoader Level() {
+			Level level = new GameObject("Level").AddComponent<Level>();
+			level.wallPrefabs = Prefabs.wallPrefabs;
+			level.floorPrefabs = Prefabs.floorPrefabs;
+			level.outerWallPrefabs = Prefabs.outerWallPrefabs;
+			level.topTilePrefab = Prefabs.topTile;
+			level.topSidePrefab = Prefabs.topSide;
+			level.startAreaPrefab = Prefabs.startArea;
+			level.finishAreaPrefab = Prefabs.finishArea;
+			level.floorPrefab = Prefabs.floor;
+			level.wallPropPrefabs = Prefabs.wallPropPrefabs;
+			level.floorPropPrefabs = Prefabs.floorPropPrefabs;
+			level.playerPrefab = Prefabs.player;
+			LevelLoader loader = new GameObject("LevelLoader").AddComponent<LevelLoader>();
+			loader.level = level;
+			loader.levelObjects = Prefabs.levelObjects;
+			return loader;
+		}
+
+		static void LevelEditor() {
+			MainCamera();
+			LevelLoader loader = Level();
+			GameObject go = new GameObject("LevelEditor");
+			LevelEditor editor = go.AddComponent<LevelEditor>();
+			go.AddComponent<AudioListener>();
+			editor.level = loader.level;
+			editor.levelLoader = loader;
+			editor.playerPrefab = Prefabs.player;
+			editor.menuBar = Prefabs.Texture("menu_bar", 1920, 140);
+			editor.titleBar = Prefabs.Texture("title_bar", 460, 120);
+			editor.newLevel = Prefabs.Pair("btn_new", 184, 70);
+			editor.saveLevel = Prefabs.Pair("btn_save", 184, 70);
+			editor.loadLevel = Prefabs.Pair("btn_load", 186, 70);
+			editor.playLevel = Prefabs.Pair("btn_play", 186, 70);
+			editor.stopLevel = Prefabs.Pair("btn_stop", 186, 70);
+			editor.exitEditor = Prefabs.Pair("btn_exit", 186, 70);
+			editor.toolbox = Prefabs.Texture("toolbox", 300, 700);
+			editor.closeLoadPanel = Prefabs.Pair("btn_close", 40, 40);
+			editor.removeTool = Prefabs.Pair("btn_remove", 208, 42);
 		}
 	}
 }

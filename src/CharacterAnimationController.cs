@@ -169,8 +169,7 @@ public class CharacterAnimationController : MonoBehaviour {
           yield return new WaitForSeconds(animation["Idle2"].length - 0.5f);
         } else {
           animation.CrossFade("Idle3");
-          // This branch also waits on Idle2's length, even though it plays Idle3.
-          yield return new WaitForSeconds(animation["Idle2"].length - 0.5f);
+          yield return new WaitForSeconds(animation["Idle3"].length - 0.5f);
         }
       } else {
         animation.CrossFade("Idle1", 0.15f);

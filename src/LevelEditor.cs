@@ -492,7 +492,7 @@ public class LevelEditor : MonoBehaviour {
 		bool endScrollViewForE = false;
 
 		try{ 
-			string dataPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+			string dataPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
 			string path = dataPath + "/TowerMaster/Maps/";
 
 			DirectoryInfo dir = new DirectoryInfo(path);
@@ -541,7 +541,7 @@ public class LevelEditor : MonoBehaviour {
 			// The two save buttons differ only in the flag passed to Save; both write to the same
 			// file name.
 			string text = levelLoader.Save(false);
-			string folderpath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+			string folderpath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
 			folderpath = folderpath + "/TowerMaster/Maps/";
 			// The level name is used as the file name directly, and an existing file with that
 			// name is overwritten.
@@ -554,7 +554,7 @@ public class LevelEditor : MonoBehaviour {
 		}
 		if (GUI.Button(new Rect(120, 40, 100, 30), "Save Alt")) {
 			string text = levelLoader.Save(true);
-			string folderpath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
+			string folderpath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
 			folderpath = folderpath + "/TowerMaster/Maps/";
 			string pathFile = folderpath + levelName + ".txt";
 			
