@@ -52,8 +52,8 @@ namespace Example {
 			foreach (string slot in slots) { Child(go, slot, new Vector3(0, 1, 0)); }
 			return Scene.MakePrefab(go);
 		}
-		/// <summary>A floor that the player stands on: a solid slab at the bottom of its tile.</summary>
-		static void Slab(GameObject go) { Box(go, new Vector3(0, 0.25f, 0), new Vector3(2, 0.5f, 2), false); }
+		/// <summary>A floor that the player stands on: a thin solid slab at the bottom of its tile.</summary>
+		static void Slab(GameObject go) { Box(go, new Vector3(0, 0.1f, 0), new Vector3(2, 0.2f, 2), false); }
 
 		static T Placeable<T>(string name, Vector2 size, Vector2[] walls, bool floorAbove, bool removable, bool icon) where T : LevelObject {
 			T lo = new GameObject(name).AddComponent<T>();
@@ -134,7 +134,7 @@ namespace Example {
 
 			Vector2 one = Vector2.zero;
 			startArea = Placeable<StartArea>("Start", one, new Vector2[0], false, false, false);
-			startArea.spawnLocation = Child(startArea.gameObject, "Spawn Point", new Vector3(0, 0.5f, 0)).transform;
+			startArea.spawnLocation = Child(startArea.gameObject, "Spawn Point", new Vector3(0, 0.2f, 0)).transform;
 			Slab(startArea.gameObject);
 			finishArea = Placeable<FinishArea>("Finish", one, new Vector2[0], false, false, false);
 			finishArea.tileCoordinateX = 11;
@@ -180,9 +180,9 @@ namespace Example {
 			root.tag = "Player";
 			root.transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
 			CharacterController controller = root.AddComponent<CharacterController>();
-			controller.height = 3.6f;
+			controller.height = 3.2f;
 			controller.radius = 0.8f;
-			controller.center = new Vector3(0, 1.8f, 0);
+			controller.center = new Vector3(0, 1.6f, 0);
 			root.AddComponent<NetworkView>().observed = root.transform;
 
 			GameObject body = Child(root, "Animation", Vector3.zero);

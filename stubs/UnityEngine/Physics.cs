@@ -85,7 +85,9 @@ namespace UnityEngine {
 		public CollisionFlags Move(Vector3 motion) {
 			List<Collider> solids = new List<Collider>();
 			foreach (GameObject go in Scene.Objects()) {
-				if (go.transform.root == transform.root) { continue; }
+				Transform t = go.transform;
+				while (t != null && t != transform) { t = t.parent; }
+				if (t == transform) { continue; }
 				foreach (Component c in go.components) {
 					Collider col = c as Collider;
 					if (col != null && col.Live && !col.isTrigger && !(col is CharacterController)) { solids.Add(col); }
