@@ -2,6 +2,7 @@
 // 60 a second, takes mouse and keyboard from a command script on standard input, and prints what the
 // screen shows.
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Globalization;
 using System.IO;
@@ -16,8 +17,17 @@ namespace Example {
 				return 2;
 			}
 			Runner runner = new Runner(args[0], true);
-			string line;
-			while ((line = Console.ReadLine()) != null) { runner.Run(line); }
+			// The game goes on between commands: while no line comes, frames run.
+			BlockingCollection<string> lines = new BlockingCollection<string>();
+			new Thread(() => {
+				string read;
+				while ((read = Console.ReadLine()) != null) { lines.Add(read); }
+				lines.CompleteAdding();
+			}) { IsBackground = true }.Start();
+			while (!lines.IsCompleted) {
+				string line;
+				if (lines.TryTake(out line, 1000 / 60)) { runner.Run(line); } else if (!lines.IsCompleted) { runner.Frames(1); }
+			}
 			runner.Quit();
 			return 0;
 		}
@@ -81,6 +91,9 @@ namespace Example {
 			foreach (string control in GUI.LastFrame) { o.WriteLine("  " + control); }
 			foreach (TextMesh t in UnityEngine.Object.FindObjectsOfType(typeof(TextMesh))) {
 				o.WriteLine("  text \"" + t.text + "\" at " + t.transform.position);
+			}
+			foreach (AudioSource a in UnityEngine.Object.FindObjectsOfType(typeof(AudioSource))) {
+				o.WriteLine("  audio \"" + (a.clip == null ? "" : a.clip.name) + "\" volume " + a.volume.ToString("0.00"));
 			}
 			if (Camera.main != null) { o.WriteLine("  camera at " + Camera.main.transform.position); }
 			// The world: the level's objects and the players, and how many wall tiles stand.

@@ -27,6 +27,9 @@ namespace Example {
 			lobby.websiteButtons = Prefabs.Pair("btn_website", 64, 64);
 			lobby.helpButtons = Prefabs.Pair("btn_help", 64, 64);
 			lobby.triangleLogo = Prefabs.Texture("logo_triangle", 420, 80);
+			GameObject music = new GameObject("Music");
+			music.AddComponent<AudioSource>().clip = new AudioClip("lobby_music");
+			music.AddComponent<LevelAudio>().scenesWithGameMusic.AddRange(new string[] { "NewLobby", "NewMultiplayerLevel" });
 		}
 
 		/// <summary>The camera looks along -z at the middle of a 12x12 level, which fills the view below the menu bar.</summary>

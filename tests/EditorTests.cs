@@ -6,7 +6,7 @@ using Xunit;
 public class EditorTests {
 	readonly Play play = new Play("LevelEditor");
 	Level level { get { return GameObject.Find("Level").GetComponent<Level>(); } }
-	static string MapFile(string name) { return Path.Combine(Play.Home, "Documents", "TowerMaster", "Maps", name + ".txt"); }
+	string MapFile(string name) { return Path.Combine(play.Home, "Documents", "TowerMaster", "Maps", name + ".txt"); }
 
 	/// <summary>The pixel at the middle of a tile, with the camera where the scene puts it.</summary>
 	static string At(int x, int y) { return (564 + 72 * x) + " " + (972 - 72 * y); }

@@ -6,19 +6,17 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>A scene run as the start runs it, with what it prints kept; the home folder is a fresh one.</summary>
+/// <summary>A scene run as the start runs it, with what it prints kept, in a fresh home folder.</summary>
 public class Play {
-	static readonly string home = Directory.CreateTempSubdirectory("home").FullName;
-	static Play() { Environment.SetEnvironmentVariable("HOME", home); }
-
 	public readonly StringWriter output = new StringWriter();
 	public readonly Runner runner;
+	public readonly string Home = Directory.CreateTempSubdirectory("home").FullName;
 
 	public Play(string scene) {
+		Environment.SetEnvironmentVariable("HOME", Home);
 		Console.SetOut(output);
 		runner = new Runner(scene, false);
 	}
-	public static string Home { get { return home; } }
 
 	/// <summary>Runs the lines of a command script and gives what they printed.</summary>
 	public string Run(params string[] lines) {

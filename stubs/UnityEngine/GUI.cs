@@ -150,8 +150,9 @@ namespace UnityEngine {
 			if (style != null && style.name != "") { sb.Append(" style=" + style.name); }
 			if (texture == null && style != null && style.normal.background != null) { texture = style.normal.background; }
 			if (texture != null) { sb.Append(" texture=" + texture.name); }
+			if (kind == "label" && style != null) { sb.Append(" color=" + style.normal.textColor); }
 			if (state != null) { sb.Append(" " + state); }
-			if (color.a < 1) { sb.Append(" alpha=" + color.a.ToString("0.00")); }
+			if (color.r < 1 || color.g < 1 || color.b < 1 || color.a < 1) { sb.Append(" tint=" + color); }
 			drawn.Add(sb.ToString());
 		}
 

@@ -33,9 +33,8 @@ namespace UnityEngine {
 		}
 
 		static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
-		static Collider() { Scene.afterUpdate += SendTriggers; }
 		/// <summary>Enter on the first frame a trigger overlaps a character controller, Stay after, Exit when they part.</summary>
-		static void SendTriggers() {
+		internal static void SendTriggers() {
 			List<Collider> triggers = new List<Collider>();
 			List<CharacterController> controllers = new List<CharacterController>();
 			foreach (GameObject go in Scene.Objects()) {

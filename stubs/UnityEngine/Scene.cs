@@ -17,10 +17,6 @@ namespace UnityEngine {
 
 		/// <summary>Builds the named scene's objects; set by the start.</summary>
 		public static Action<string> builder;
-		/// <summary>Runs at the start of each frame, before the scripts (the network reads its messages here).</summary>
-		internal static Action beforeFrame;
-		/// <summary>Runs after the scripts' updates (the physics sends its trigger messages here).</summary>
-		internal static Action afterUpdate;
 
 		internal static List<GameObject> Objects() {
 			List<GameObject> list = new List<GameObject>();
@@ -41,6 +37,15 @@ namespace UnityEngine {
 		}
 
 		/// <summary>Starts the player at a scene.</summary>
+		internal static bool Loading { get { return pendingLevel != null; } }
+
+		/// <summary>Sends a message to every object in the scene.</summary>
+		internal static void Broadcast(string message, object value) {
+			foreach (GameObject go in Objects()) {
+				if (!go.destroyed) { go.SendMessage(message, value, SendMessageOptions.DontRequireReceiver); }
+			}
+		}
+
 		public static void Load(string level) {
 			Application.loadedLevelName = level;
 			Debug.Log("scene " + level);
@@ -54,6 +59,9 @@ namespace UnityEngine {
 
 		/// <summary>Clears everything but the prefabs, for a fresh start in the same process.</summary>
 		public static void Reset() {
+			Quit();
+			Network.Disconnect();
+			Network.isMessageQueueRunning = true;
 			all.RemoveAll(go => !go.isPrefab);
 			pendingDestroy.Clear();
 			pendingLevel = null;
@@ -79,7 +87,7 @@ namespace UnityEngine {
 		public static void Frame() {
 			Time.frameCount++;
 			Time.time += Time.deltaTime;
-			if (beforeFrame != null) { beforeFrame(); }
+			Network.Poll();
 			foreach (MonoBehaviour mb in Behaviours()) {
 				if (!mb.started && mb.enabled && Live(mb)) { mb.started = true; mb.Call("Start", null); }
 			}
@@ -98,7 +106,7 @@ namespace UnityEngine {
 			foreach (MonoBehaviour mb in Behaviours()) {
 				if (mb.started && mb.enabled && Live(mb)) { mb.Call("LateUpdate", null); }
 			}
-			if (afterUpdate != null) { afterUpdate(); }
+			Collider.SendTriggers();
 			GUI.RunFrame(Behaviours());
 			Input.EndFrame();
 			EndFrame();
@@ -167,9 +175,11 @@ namespace UnityEngine {
 	public static class PlayerPrefs {
 		static string FilePath { get { return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".playerprefs"); } }
 		static Dictionary<string, string> values;
+		static string loadedFrom;
 		static Dictionary<string, string> Values {
 			get {
-				if (values == null) {
+				if (loadedFrom != FilePath) {
+					loadedFrom = FilePath;
 					values = new Dictionary<string, string>();
 					if (File.Exists(FilePath)) {
 						foreach (string line in File.ReadAllLines(FilePath)) {

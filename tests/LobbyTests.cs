@@ -1,0 +1,97 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The NewLobby scene between the test, which hosts, and a second copy of the game.</summary>
+public class LobbyTests {
+	const string Host = "click 900 660", Join = "click 900 770", Back = "click 600 970", HostServer = "click 1300 960", Start = "click 1300 960";
+	const string FirstMap = "click 1100 665", FirstServer = "click 700 160", ListConnect = "click 1350 448", ManualConnect = "click 1350 970";
+	static readonly string[] Clear = Enumerable.Repeat("key Backspace", 12).ToArray();
+
+	readonly Play play = new Play("NewLobby");
+
+	void SaveMap(string name) {
+		string folder = Path.Combine(play.Home, "Documents", "TowerMaster", "Maps");
+		Directory.CreateDirectory(folder);
+		File.WriteAllText(Path.Combine(folder, name + ".txt"), new LevelData(name, 12, 12).WriteLevel());
+	}
+
+	/// <summary>Hosts as Ann, with a password typed in when one is given.</summary>
+	void HostAsAnn(string password) {
+		play.Run("frames 2", Host, "click 1100 610");
+		play.Run(Clear);
+		play.Run("type Ann");
+		if (password != null) { play.Run("click 1100 790", "type " + password); }
+		play.Run(HostServer, "frames 2");
+	}
+	static string[] Nickname(string at, string name) {
+		return new string[] { "click " + at }.Concat(Clear).Concat(new[] { "type " + name }).ToArray();
+	}
+
+	[Fact]
+	public void AJoinerFoundOnTheListMeetsTheHostAndBothStartTheMatch() {
+		SaveMap("Ruins");
+		HostAsAnn(null);
+		Assert.Contains("\"Ann\" style=label color=", play.Screen());
+		using (Peer bob = new Peer(play, "NewLobby")) {
+			bob.Send("frames 2", Join);
+			bob.Send(Nickname("950 80", "Bob"));
+			bob.Expect(play, "\"Ann's server\"");
+			bob.Send(FirstServer, ListConnect);
+			string lobby = bob.Expect(play, "\"Bob\" style=label color=RGBA(0.49");
+			Assert.Contains("\"Ann\" style=label color=RGBA(0.00, 0.00, 0.00", lobby.Substring(lobby.LastIndexOf("screen ")));
+			Peer.Until(play, () => play.Screen().Contains("\"Bob\" style=label color=RGBA(0.00"), "Bob in Ann's lobby");
+			Assert.Contains("\"Ann\" style=label color=RGBA(0.49", play.Screen());
+
+			play.Run(FirstMap, "frames 2");
+			Assert.Contains("texture (1170,920,360,100) texture=btn_start tint=", play.Screen());
+			bob.Send(FirstMap);
+			bob.Expect(play, "texture=icon_checker");
+			Peer.Until(play, () => play.Screen().Contains("button (1170,920,360,100) texture=btn_start"), "the host's Start");
+			Assert.Equal(2, play.Screen().Split('\n').Count(l => l.Contains("icon_checker")));
+
+			Assert.Contains("scene NewMultiplayerLevel", play.Run(Start, "frames 1"));
+			bob.Expect(play, "scene NewMultiplayerLevel");
+		}
+	}
+
+	[Fact]
+	public void AWrongPasswordIsRefusedAndChatReachesBoth() {
+		HostAsAnn("secret");
+		using (Peer bob = new Peer(play, "NewLobby")) {
+			bob.Send("frames 2", Join);
+			bob.Send(Nickname("950 640", "Bob"));
+			bob.Send(Nickname("950 738", "127.0.0.1"));
+			bob.Send("click 950 846", "type wrong", ManualConnect);
+			bob.Expect(play, "Failed to connect: InvalidPassword");
+			Assert.Empty(Network.connections);
+			bob.Send(Nickname("950 846", "secret"));
+			bob.Send(ManualConnect);
+			bob.Expect(play, "\"Bob\" style=label");
+
+			bob.Send("key Return", "type hello", "key Return");
+			Peer.Until(play, () => play.Screen().Contains("\"[Bob] hello\""), "Bob's message at Ann");
+			bob.Expect(play, "\"[Bob] hello\"");
+			play.Run("key T", "type hi", "key Return", "frames 1");
+			bob.Expect(play, "\"[Ann] hi\"");
+		}
+	}
+
+	[Fact]
+	public void TheMasterListShowsAHostUntilItStops() {
+		HostAsAnn("secret");
+		ServerList list = GameObject.Find("ServerList").GetComponent<ServerList>();
+		list.Refresh();
+		play.Run("frames 2");
+		HostData host = list.hostData.Single(h => h.port == 25000);
+		Assert.Equal("Ann's server", host.gameName);
+		Assert.Equal("127.0.0.1", host.ip[0]);
+		Assert.True(host.passwordProtected);
+		play.Run(Back, "frames 2");
+		Assert.False(Network.isServer);
+		list.Refresh();
+		play.Run("frames 2");
+		Assert.DoesNotContain(list.hostData, h => h.port == 25000);
+	}
+}
