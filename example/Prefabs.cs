@@ -10,7 +10,7 @@ namespace Example {
 		public static Client client;
 		public static NetworkHandler networkHandler;
 		public static Chat chat;
-		public static GUISkin menuSkin;
+		public static GUISkin menuSkin, matchSkin;
 
 		public static GameObject[] wallPrefabs, floorPrefabs, outerWallPrefabs, wallPropPrefabs, floorPropPrefabs;
 		public static GameObject topTile, topSide;
@@ -100,6 +100,11 @@ namespace Example {
 			built = true;
 			menuSkin = new GUISkin();
 			menuSkin.name = "MenuSkin";
+			matchSkin = new GUISkin();
+			matchSkin.name = "MatchSkin";
+			foreach (string button in new string[] { "SurrenderButton", "NextmapButton", "EndgameButton", "DisconnectButton" }) {
+				matchSkin.GetStyle(button).normal.background = Texture("btn_" + button.Replace("Button", "").ToLower(), 100, 30);
+			}
 
 			server = Scene.MakePrefab(Make<Server>("Server"));
 			client = Scene.MakePrefab(Make<Client>("Client"));

@@ -73,7 +73,7 @@ namespace Example {
 				case "move": Input.MouseMove(F(a[0]), F(a[1])); Frames(1); break;
 				case "up": Input.MouseUp(F(a[0]), F(a[1]), a.Length > 2 ? int.Parse(a[2]) : 0); Frames(1); break;
 				case "key": Input.Press(Key(a[0])); Frames(1); Input.Release(Key(a[0])); Frames(1); break;
-				case "hold": Input.Press(Key(a[0])); Frames(int.Parse(a[1])); Input.Release(Key(a[0])); Frames(1); break;
+				case "hold": Input.Press(Key(a[0])); Frames(int.Parse(a[1])); Input.Release(Key(a[0])); break;
 				case "type": foreach (char c in rest) { Input.Type(c); } Frames(1); break;
 				case "scroll": Input.Scroll(F(a[0])); Frames(1); break;
 				case "screen": Console.Write(Screen()); break;

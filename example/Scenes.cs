@@ -10,6 +10,7 @@ namespace Example {
 				case "MainMenu": new GameObject("MainMenu").AddComponent<MainMenu>(); break;
 				case "NewLobby": NewLobby(); break;
 				case "LevelEditor": LevelEditor(); break;
+				case "NewMultiplayerLevel": NewMultiplayerLevel(); break;
 				default: Console.WriteLine("no scene " + scene); break;
 			}
 		}
@@ -63,6 +64,21 @@ namespace Example {
 			loader.level = level;
 			loader.levelObjects = Prefabs.levelObjects;
 			return loader;
+		}
+
+		static void NewMultiplayerLevel() {
+			MainCamera();
+			LevelLoader loader = Level();
+			GameObject go = new GameObject("MultiplayerLevel");
+			MultiplayerLevel match = go.AddComponent<MultiplayerLevel>();
+			go.AddComponent<NetworkView>();
+			match.level = loader.level;
+			match.levelLoader = loader;
+			match.playerPrefab = Prefabs.player;
+			match.menuBar = Prefabs.Texture("menu_bar", 1920, 140);
+			match.titleBar = Prefabs.Texture("title_bar", 460, 120);
+			match.window = Prefabs.Texture("window", 1000, 700);
+			match.guiSkin = Prefabs.matchSkin;
 		}
 
 		static void LevelEditor() {

@@ -160,7 +160,15 @@ public class MultiplayerLevel : MonoBehaviour {
 
 		GUI.BeginGroup(windowPosition);
 		GUI.Box(windowRect, string.Empty);
+		GUI.Label(new Rect(50 * guiScale.x, 50 * guiScale.y, 900 * guiScale.x, 40 * guiScale.y), "Fastest: " + GetPlayerName(scoreFastestPlayer));
+		GUI.Label(new Rect(50 * guiScale.x, 100 * guiScale.y, 900 * guiScale.x, 40 * guiScale.y), "Most deaths: " + GetPlayerName(scoreMostDeathsPlayer));
+		GUI.Label(new Rect(50 * guiScale.x, 150 * guiScale.y, 900 * guiScale.x, 40 * guiScale.y), "Most kills: " + GetPlayerName(scoreMostKillsPlayer));
 		GUI.EndGroup();
+	}
+
+	private string GetPlayerName(NetworkPlayer player) {
+		Dictionary<NetworkPlayer, PlayerData> data = GetPlayerData();
+		return data != null && data.ContainsKey(player) ? data[player].playerName : "-";
 	}
 	
 	void OnGUI () {
@@ -187,6 +195,7 @@ public class MultiplayerLevel : MonoBehaviour {
 		}
 
 		if(GUI.Button(new Rect(10, 10, 100, 30), string.Empty, guiSkin.GetStyle("SurrenderButton"))) {
+			AddSurrender(Network.player);
 			localPlayer.transform.position = level.TileToWorldCoordinates(level.finishArea.tileCoordinateX, level.finishArea.tileCoordinateY);
 		}
 	
@@ -279,6 +288,15 @@ public class MultiplayerLevel : MonoBehaviour {
 		scoreBoardData.AddDeath(source, GetRoundArchitect(), trapIndex);
 	}
 
+	[RPC]
+	private void AddSurrender(NetworkPlayer source) {
+		if(source == Network.player) {
+			networkView.RPC("AddSurrender", RPCMode.Others, source);
+		}
+
+		scoreBoardData.PlayerSurrendered(source, GetRoundArchitect());
+	}
+
 	private void LoadLevel(string levelData) {
 		if(!levelLoader.Load(levelData)) {
 			// Something went wrong and the level was not loaded. Disconnect and return.
@@ -349,6 +367,11 @@ public class MultiplayerLevel : MonoBehaviour {
 
 		if(finishedPlayers.Count == serverObject.playerData.Count) {
 			Debug.Log("Everyone finished, load next level");
+			NetworkPlayer architect = GetRoundArchitect();
+			List<NetworkPlayer> fastest = scoreBoardData.GetPlayers(ScoreBoardData.ScoreSortOrder.FinishOrderRound, architect);
+			List<NetworkPlayer> mostDeaths = scoreBoardData.GetPlayers(ScoreBoardData.ScoreSortOrder.MostDeathsRound, architect);
+			List<NetworkPlayer> mostKills = scoreBoardData.GetPlayers(ScoreBoardData.ScoreSortOrder.MostKills, architect);
+			serverObject.networkHandler.STC_BroadcastScore(fastest[0], mostDeaths[mostDeaths.Count - 1], mostKills[mostKills.Count - 1]);
 			StartCoroutine("LoadNextLevel");
 		}
 	}

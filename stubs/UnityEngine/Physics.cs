@@ -92,6 +92,13 @@ namespace UnityEngine {
 					if (col != null && col.Live && !col.isTrigger && !(col is CharacterController)) { solids.Add(col); }
 				}
 			}
+			// Feet that stand inside the upper half of a solid box are lifted onto it.
+			foreach (Collider solid in solids) {
+				Vector3 min, max, smin, smax;
+				if (Box(out min, out max) && solid.Box(out smin, out smax) && Overlap(min, max, smin, smax) && min.y >= (smin.y + smax.y) / 2) {
+					transform.position = transform.position + new Vector3(0, smax.y - min.y, 0);
+				}
+			}
 			CollisionFlags flags = CollisionFlags.None;
 			float[] m = { motion.x, motion.y, motion.z };
 			for (int axis = 0; axis < 3; axis++) {

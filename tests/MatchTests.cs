@@ -1,0 +1,82 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+/// <summary>A whole match: the test hosts as Ann, a second copy of the game joins as Bob.</summary>
+public class MatchTests {
+	const string Surrender = "click 60 25";
+	readonly Play play = new Play("NewLobby");
+
+	void SaveMap(string name, int crusherAt) {
+		LevelData data = new LevelData(name, 12, 12);
+		data.corePieces[0, 0] = 1;
+		data.corePieces[11, 0] = 2;
+		for (int x = 1; x < 11; x++) { data.corePieces[x, 0] = x == crusherAt ? 7 : 3; }
+		string folder = Path.Combine(play.Home, "Documents", "TowerMaster", "Maps");
+		Directory.CreateDirectory(folder);
+		File.WriteAllText(Path.Combine(folder, name + ".txt"), data.WriteLevel());
+	}
+
+	/// <summary>A click in the middle of the last control on the screen that shows the text.</summary>
+	static string ClickOn(string screen, string text) {
+		string line = screen.Split('\n').Last(l => l.Contains("\"" + text + "\""));
+		int[] r = Regex.Match(line, @"\((-?\d+),(-?\d+),(\d+),(\d+)\)").Groups.Cast<Group>().Skip(1).Select(g => int.Parse(g.Value)).ToArray();
+		return "click " + (r[0] + r[2] / 2) + " " + (r[1] + r[3] / 2);
+	}
+
+	[Fact]
+	public void TwoPlayersPlayBothMapsAndComeBackToTheLobby() {
+		SaveMap("Plain", -1);
+		SaveMap("Spikes", 1);
+		string[] clear = Enumerable.Repeat("key Backspace", 12).ToArray();
+		play.Run("frames 2", "click 900 660", "click 1100 610");
+		play.Run(clear);
+		play.Run("type Ann", "click 1300 960", "frames 2");
+		using (Peer bob = new Peer(play, "NewLobby")) {
+			bob.Send("frames 2", "click 900 770", "click 950 80");
+			bob.Send(clear);
+			bob.Send("type Bob");
+			bob.Expect(play, "\"Ann's server\"");
+			bob.Send("click 700 160", "click 1350 448");
+			string lobby = bob.Expect(play, "\"Spikes\"");
+			bob.Send(ClickOn(lobby, "Spikes"));
+			play.Run(ClickOn(play.Screen(), "Plain"));
+			Peer.Until(play, () => play.Screen().Contains("texture=btn_start\n"), "every map picked");
+			play.Run("click 1300 960", "frames 3");
+
+			Assert.Contains("\"Floor 1 of 2\"", play.Screen());
+			Assert.Contains("\"Ann\" color", play.Screen());
+			bob.Expect(play, "\"Floor 1 of 2\"");
+			Peer.Until(play, () => play.Screen().Contains("text \"Bob\" at (0.0, 2.4, 0.0)"), "Bob's label at the start");
+
+			bob.Send(Surrender);
+			play.Run("hold RightArrow 280");
+			Peer.Until(play, () => play.output.ToString().Contains("Everyone finished, load next level"), "everyone finished");
+			Assert.Contains("Player finished: Ann", play.output.ToString());
+			Assert.Contains("Player finished: Bob", play.output.ToString());
+			play.Run("frames 60");
+			Assert.Contains("camera at (-11.0, 19.0, 42.0)", play.Screen());
+			Assert.Contains("\"Fastest: Ann\"", play.Screen());
+			bob.Expect(play, "\"Fastest: Ann\"");
+
+			Peer.Until(play, () => play.Screen().Contains("\"Floor 2 of 2\""), "the second map");
+			bob.Expect(play, "\"Floor 2 of 2\"");
+			bob.Send("hold RightArrow 60");
+			Peer.Until(play, () => play.Screen().Contains("texture=icon_Spiked_crusher"), "Bob's death notice");
+			Assert.Contains("\"Bob\" style=label", play.Screen());
+			play.Run("frames 250");
+			Assert.DoesNotContain("texture=icon_Spiked_crusher", play.Screen());
+
+			bob.Send("frames 200", Surrender);
+			play.Run(Surrender);
+			Peer.Until(play, () => play.output.ToString().Contains("Game completed"), "the end of the game");
+			Peer.Until(play, () => Application.loadedLevelName == "NewLobby", "the lobby");
+			bob.Expect(play, "scene NewLobby");
+			play.Run("frames 5");
+			Assert.Contains("\"Bob\" style=label", play.Screen());
+			Assert.DoesNotContain("icon_checker", play.Screen());
+		}
+	}
+}
