@@ -10,7 +10,7 @@ namespace Example {
 		public static Client client;
 		public static NetworkHandler networkHandler;
 		public static Chat chat;
-		public static GUISkin menuSkin, matchSkin;
+		public static GUISkin menuSkin, matchSkin, lobbySkin;
 
 		public static GameObject[] wallPrefabs, floorPrefabs, outerWallPrefabs, wallPropPrefabs, floorPropPrefabs;
 		public static GameObject topTile, topSide;
@@ -105,6 +105,12 @@ namespace Example {
 			foreach (string button in new string[] { "SurrenderButton", "NextmapButton", "EndgameButton", "DisconnectButton" }) {
 				matchSkin.GetStyle(button).normal.background = Texture("btn_" + button.Replace("Button", "").ToLower(), 100, 30);
 			}
+			lobbySkin = new GUISkin();
+			lobbySkin.name = "LobbySkin";
+			foreach (string button in new string[] { "HostButton", "JoinButton", "BackButton", "LobbyBack", "ConnectButton", "StartButton", "LevelButton" }) {
+				lobbySkin.GetStyle(button).normal.background = Texture(button.ToLower(), 300, 80);
+			}
+			lobbySkin.GetStyle("lobbytextfield");
 
 			server = Scene.MakePrefab(Make<Server>("Server"));
 			client = Scene.MakePrefab(Make<Client>("Client"));
@@ -140,6 +146,7 @@ namespace Example {
 			Vector2 one = Vector2.zero;
 			startArea = Placeable<StartArea>("Start", one, new Vector2[0], false, false, false);
 			startArea.spawnLocation = Child(startArea.gameObject, "Spawn Point", new Vector3(0, 0.2f, 0)).transform;
+			Scene.MakePrefab(new GameObject("Spawn Point"));
 			Slab(startArea.gameObject);
 			finishArea = Placeable<FinishArea>("Finish", one, new Vector2[0], false, false, false);
 			finishArea.tileCoordinateX = 11;

@@ -11,6 +11,8 @@ namespace Example {
 				case "NewLobby": NewLobby(); break;
 				case "LevelEditor": LevelEditor(); break;
 				case "NewMultiplayerLevel": NewMultiplayerLevel(); break;
+				case "Lobby": Lobby(); break;
+				case "MultiplayerTest": MainCamera(); Level(); break;
 				default: Console.WriteLine("no scene " + scene); break;
 			}
 		}
@@ -64,6 +66,13 @@ namespace Example {
 			loader.level = level;
 			loader.levelObjects = Prefabs.levelObjects;
 			return loader;
+		}
+
+		/// <summary>The first lobby, ConnectionGUI's own.</summary>
+		static void Lobby() {
+			GameObject go = new GameObject("ConnectionGUI");
+			go.AddComponent<NetworkView>();
+			go.AddComponent<ConnectionGUI>().skin = Prefabs.lobbySkin;
 		}
 
 		static void NewMultiplayerLevel() {

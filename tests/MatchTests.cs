@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -19,13 +18,6 @@ public class MatchTests {
 		File.WriteAllText(Path.Combine(folder, name + ".txt"), data.WriteLevel());
 	}
 
-	/// <summary>A click in the middle of the last control on the screen that shows the text.</summary>
-	static string ClickOn(string screen, string text) {
-		string line = screen.Split('\n').Last(l => l.Contains("\"" + text + "\""));
-		int[] r = Regex.Match(line, @"\((-?\d+),(-?\d+),(\d+),(\d+)\)").Groups.Cast<Group>().Skip(1).Select(g => int.Parse(g.Value)).ToArray();
-		return "click " + (r[0] + r[2] / 2) + " " + (r[1] + r[3] / 2);
-	}
-
 	[Fact]
 	public void TwoPlayersPlayBothMapsAndComeBackToTheLobby() {
 		SaveMap("Plain", -1);
@@ -41,8 +33,8 @@ public class MatchTests {
 			bob.Expect(play, "\"Ann's server\"");
 			bob.Send("click 700 160", "click 1350 448");
 			string lobby = bob.Expect(play, "\"Spikes\"");
-			bob.Send(ClickOn(lobby, "Spikes"));
-			play.Run(ClickOn(play.Screen(), "Plain"));
+			bob.Send(Play.ClickOn(lobby, "Spikes"));
+			play.Run(Play.ClickOn(play.Screen(), "Plain"));
 			Peer.Until(play, () => play.Screen().Contains("texture=btn_start\n"), "every map picked");
 			play.Run("click 1300 960", "frames 3");
 

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -25,4 +27,11 @@ public class Play {
 		return output.ToString().Substring(start);
 	}
 	public string Screen() { return Runner.Screen(); }
+
+	/// <summary>A click in the middle of the last control on the screen that shows the text.</summary>
+	public static string ClickOn(string screen, string text) {
+		string line = screen.Split('\n').Last(l => l.Contains("\"" + text + "\""));
+		int[] r = Regex.Match(line, @"\((-?\d+),(-?\d+),(\d+),(\d+)\)").Groups.Cast<Group>().Skip(1).Select(g => int.Parse(g.Value)).ToArray();
+		return "click " + (r[0] + r[2] / 2) + " " + (r[1] + r[3] / 2);
+	}
 }

@@ -1,0 +1,58 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>ConnectionGUI's own lobby: the test hosts, a second copy of the game joins, and both go to MultiplayerTest.</summary>
+public class ConnectionLobbyTests {
+	const string Host = "click 960 619", Join = "click 960 717", Connect = "click 1392 970", Start = "click 1392 970", Back = "click 528 970";
+	readonly Play play = new Play("Lobby");
+
+	[Fact]
+	public void HostAndClientSendTheirLevelsAndStartTheHostsLevelOnBoth() {
+		string folder = Path.Combine(play.Home, "Documents", "TowerMaster", "Maps");
+		Directory.CreateDirectory(folder);
+		LevelData client = new LevelData("ClientMap", 12, 12);
+		client.corePieces[0, 0] = 1;
+		LevelData host = new LevelData("HostMap", 12, 12);
+		host.corePieces[5, 3] = 4;
+		File.WriteAllText(Path.Combine(folder, "a.txt"), client.WriteLevel());
+		File.WriteAllText(Path.Combine(folder, "b.txt"), host.WriteLevel());
+
+		play.Run("frames 2", Host, Connect, "frames 2");
+		Assert.Contains("\"IP Adress: 127.0.0.1:25000\"", play.Screen());
+		Assert.Contains("\"-\"", play.Screen());
+		using (Peer peer = new Peer(play, "Lobby")) {
+			peer.Send("frames 2", Join, "click 931 710");
+			peer.Send(Enumerable.Repeat("key Backspace", 12).ToArray());
+			peer.Send("type 127.0.0.1", Connect);
+			string lobby = peer.Expect(play, "\"Host\"");
+			Peer.Until(play, () => play.Screen().Contains("\"Client1(Without level)\""), "the client in the host's lobby");
+
+			peer.Send(Play.ClickOn(lobby, "a.txt"), Start);
+			Peer.Until(play, () => play.Screen().Contains("\"Client1(With level)\""), "the client's level");
+			Assert.Equal(client.WriteLevel(), ConnectionGUI.clientLevelData);
+
+			play.Run(Play.ClickOn(play.Screen(), "b.txt"), Start, "frames 3");
+			Assert.Equal("MultiplayerTest", Application.loadedLevelName);
+			Assert.Equal("Floor Block", GameObject.Find("Level").GetComponent<Level>().levelObjectTiles[5, 3].levelObjectName);
+			Assert.Null(GameObject.Find("ConnectionGUI"));
+			peer.Expect(play, "scene MultiplayerTest");
+			Peer.Until(play, () => Object.FindObjectsOfType(typeof(Player)).Length == 2, "both players");
+			string screen = peer.Expect(play, "player \"Player(Clone)\" at (0.0, 0.2, 0.0)");
+			Assert.Contains("player \"Player AllocatedID: 100001\" at (0.0, 0.2, 0.0)", screen);
+		}
+	}
+
+	[Fact]
+	public void BackGoesBackAScreenAndFromTheFirstToTheMainMenu() {
+		play.Run("frames 2", Host, Connect, "frames 2");
+		Assert.True(Network.isServer);
+		play.Run(Back, "frames 2");
+		Assert.False(Network.isServer);
+		Assert.Contains("style=ConnectButton", play.Screen());
+		play.Run(Back, "frames 1");
+		Assert.Contains("style=HostButton", play.Screen());
+		Assert.Contains("scene MainMenu", play.Run("click 960 816", "frames 2"));
+	}
+}
