@@ -33,11 +33,12 @@ public class ConnectionLobbyTests {
 			Peer.Until(play, () => play.Screen().Contains("\"Client1(With level)\""), "the client's level");
 			Assert.Equal(client.WriteLevel(), ConnectionGUI.clientLevelData);
 
+			int mark = peer.Mark;
 			play.Run(Play.ClickOn(play.Screen(), "b.txt"), Start, "frames 3");
 			Assert.Equal("MultiplayerTest", Application.loadedLevelName);
 			Assert.Equal("Floor Block", GameObject.Find("Level").GetComponent<Level>().levelObjectTiles[5, 3].levelObjectName);
 			Assert.Null(GameObject.Find("ConnectionGUI"));
-			peer.Expect(play, "scene MultiplayerTest");
+			peer.Expect(play, "scene MultiplayerTest", mark);
 			Peer.Until(play, () => Object.FindObjectsOfType(typeof(Player)).Length == 2, "both players");
 			string screen = peer.Expect(play, "player \"Player(Clone)\" at (0.0, 0.2, 0.0)");
 			Assert.Contains("player \"Player AllocatedID: 100001\" at (0.0, 0.2, 0.0)", screen);

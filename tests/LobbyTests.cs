@@ -51,8 +51,9 @@ public class LobbyTests {
 			Peer.Until(play, () => play.Screen().Contains("button (1170,920,360,100) texture=btn_start"), "the host's Start");
 			Assert.Equal(2, play.Screen().Split('\n').Count(l => l.Contains("icon_checker")));
 
+			int mark = bob.Mark;
 			Assert.Contains("scene NewMultiplayerLevel", play.Run(Start, "frames 1"));
-			bob.Expect(play, "scene NewMultiplayerLevel");
+			bob.Expect(play, "scene NewMultiplayerLevel", mark);
 		}
 	}
 
@@ -63,8 +64,9 @@ public class LobbyTests {
 			bob.Send("frames 2", Join);
 			bob.Send(Nickname("950 640", "Bob"));
 			bob.Send(Nickname("950 738", "127.0.0.1"));
+			int mark = bob.Mark;
 			bob.Send("click 950 846", "type wrong", ManualConnect);
-			bob.Expect(play, "Failed to connect: InvalidPassword");
+			bob.Expect(play, "Failed to connect: InvalidPassword", mark);
 			Assert.Empty(Network.connections);
 			bob.Send(Nickname("950 846", "secret"));
 			bob.Send(ManualConnect);
@@ -93,5 +95,27 @@ public class LobbyTests {
 		list.Refresh();
 		play.Run("frames 2");
 		Assert.DoesNotContain(list.hostData, h => h.port == 25000);
+	}
+
+	int Music() { return Object.FindObjectsOfType(typeof(LevelAudio)).Length; }
+
+	[Fact]
+	public void TheMusicFadesInStaysAsOneCopyAndGoesOutsideTheLobbyAndMatch() {
+		SaveMap("Ruins");
+		play.Run("frames 50");
+		Assert.InRange(GameObject.Find("Music").GetComponent<AudioSource>().volume, 0.4f, 0.6f);
+		HostAsAnn(null);
+		play.Run(FirstMap, Start, "frames 5");
+		Assert.Equal("NewMultiplayerLevel", Application.loadedLevelName);
+		Assert.Equal(1, Music());
+		play.Run("click 1750 25", "frames 5");
+		Assert.Equal("NewLobby", Application.loadedLevelName);
+		Assert.Equal(1, Music());
+		Assert.True(((LevelAudio)Object.FindObjectsOfType(typeof(LevelAudio))[0]).audio.volume > 0.9f);
+		play.Run(Back, "frames 2", "click 900 860", "frames 50");
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.Equal(1, Music());
+		play.Run("frames 60");
+		Assert.Equal(0, Music());
 	}
 }

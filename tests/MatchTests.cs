@@ -36,11 +36,12 @@ public class MatchTests {
 			bob.Send(Play.ClickOn(lobby, "Spikes"));
 			play.Run(Play.ClickOn(play.Screen(), "Plain"));
 			Peer.Until(play, () => play.Screen().Contains("texture=btn_start\n"), "every map picked");
+			int started = bob.Mark;
 			play.Run("click 1300 960", "frames 3");
 
 			Assert.Contains("\"Floor 1 of 2\"", play.Screen());
 			Assert.Contains("\"Ann\" color", play.Screen());
-			bob.Expect(play, "\"Floor 1 of 2\"");
+			bob.Expect(play, "\"Floor 1 of 2\"", started);
 			Peer.Until(play, () => play.Screen().Contains("text \"Bob\" at (0.0, 2.4, 0.0)"), "Bob's label at the start");
 
 			bob.Send(Surrender);
@@ -61,11 +62,12 @@ public class MatchTests {
 			play.Run("frames 250");
 			Assert.DoesNotContain("texture=icon_Spiked_crusher", play.Screen());
 
+			int mark = bob.Mark;
 			bob.Send("frames 200", Surrender);
 			play.Run(Surrender);
 			Peer.Until(play, () => play.output.ToString().Contains("Game completed"), "the end of the game");
 			Peer.Until(play, () => Application.loadedLevelName == "NewLobby", "the lobby");
-			bob.Expect(play, "scene NewLobby");
+			bob.Expect(play, "scene NewLobby", mark);
 			play.Run("frames 5");
 			Assert.Contains("\"Bob\" style=label", play.Screen());
 			Assert.DoesNotContain("icon_checker", play.Screen());

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using Xunit;
@@ -40,9 +41,13 @@ public class Peer : IDisposable {
 		}
 	}
 
-	/// <summary>Waits until the peer prints the text, asking for its screen now and then.</summary>
-	public string Expect(Play play, string text) {
-		int from = Output.Length, n = 0;
+	/// <summary>Where the output ends now: what is printed after it counts for Expect.</summary>
+	public int Mark { get { return Output.Length; } }
+
+	/// <summary>Waits until the peer prints the text after the mark (by default, from now), asking for its screen now and then.</summary>
+	public string Expect(Play play, string text, int from = -1) {
+		int n = 0;
+		if (from < 0) { from = Output.Length; }
 		try {
 			Until(play, () => {
 				if (n++ % 20 == 0) { Send("screen"); }
@@ -50,7 +55,8 @@ public class Peer : IDisposable {
 			}, text);
 		} catch (Exception) {
 			string all = Output;
-			throw new Exception("the peer printed:\n" + all.Substring(Math.Max(0, all.Length - 4000)));
+			string said = string.Join("\n", all.Split('\n').Where(l => !l.StartsWith("  ") && !l.StartsWith("screen ")));
+			throw new Exception("the peer printed:\n" + said + "\nand showed last:\n" + all.Substring(Math.Max(0, all.Length - 2000)));
 		}
 		return Output.Substring(from);
 	}

@@ -43,6 +43,7 @@ public class PlaytestTests {
 		Assert.Contains("sound Spiked_crusher_impact", run);
 		Assert.Matches("sound death_(crunch|splat)\\s+sound yell_", run);
 		Assert.True(player.bloodParticles.isPlaying);
+		Assert.True(level.levelObjectTiles[3, 0].GetComponent<SpikesFloorCeilingEffect>().sparksLeft.isPlaying);
 		play.Run("frames 80");
 		Assert.True(player.playerMeshRenderer.material.GetFloat("_Cutoff") > 0.3f);
 		play.Run("frames 60");
@@ -101,5 +102,19 @@ public class PlaytestTests {
 		play.Run("frames 130");
 		Assert.Equal(CharacterState.Idle, player.characterState);
 		Assert.True(body.IsPlaying("Idle1"));
+	}
+
+	[Fact]
+	public void TheDroppingCeilingCarriesTheLivingPlayerAndDropsTheDead() {
+		Start("click 1850 390", 3);
+		Trap ceiling = (Trap)level.levelObjectTiles[3, 0];
+		player.transform.position = new Vector3(-5, 0.2f, 0);
+		play.Run("frames 2");
+		Assert.Same(ceiling.transform, player.transform.parent);
+		Assert.Equal(new Vector3(0.5f, 0.5f, 0.5f), player.transform.localScale);
+		player.transform.position = new Vector3(-6, 0.2f, 0);
+		play.Run("frames 3");
+		Assert.Equal(CharacterState.Dead, player.characterState);
+		Assert.Null(player.transform.parent);
 	}
 }

@@ -6,6 +6,7 @@ public class StartTests {
 		Play play = new Play("NewLobby");
 		string before = play.Run("frames 2", "screen");
 		Assert.Contains("texture=btn_join", before);
+		Assert.Contains("\"Build 1.0\"", before);
 		Assert.DoesNotContain("textfield", before);
 
 		string after = play.Run("click 900 660", "frames 2", "screen");
@@ -16,8 +17,9 @@ public class StartTests {
 	}
 
 	[Fact]
-	public void BackOnTheMainScreenGoesToTheMainMenu() {
+	public void ALinkOpensItsAddressAndBackGoesToTheMainMenu() {
 		Play play = new Play("NewLobby");
-		Assert.Contains("scene MainMenu", play.Run("frames 1", "click 900 860", "frames 1"));
+		Assert.Contains("open https://", play.Run("frames 1", "click 52 1022"));
+		Assert.Contains("scene MainMenu", play.Run("click 900 860", "frames 1"));
 	}
 }

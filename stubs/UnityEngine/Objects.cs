@@ -197,14 +197,15 @@ namespace UnityEngine {
 
 		static readonly string stubAssembly = typeof(Component).Assembly.FullName;
 		/// <summary>
-		/// Copies the fields a prefab carries: every field of the engine's own components, the public
+		/// Copies the fields a prefab carries: every field of the engine's own components, the serialized
 		/// ones of scripts. References into the cloned tree point at the clones.
 		/// </summary>
 		internal virtual void CopyFrom(Component source, Dictionary<object, object> map) {
 			for (Type t = GetType(); t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType) {
 				bool engine = t.Assembly.FullName == stubAssembly;
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (!engine && !f.IsPublic) { continue; }
+					// Scripts keep what Unity serializes: public fields, but no delegates or dictionaries.
+					if (!engine && (!f.IsPublic || typeof(Delegate).IsAssignableFrom(f.FieldType) || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() != typeof(List<>))) { continue; }
 					f.SetValue(this, Remap(f.GetValue(source), map));
 				}
 			}

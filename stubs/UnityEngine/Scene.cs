@@ -62,6 +62,8 @@ namespace UnityEngine {
 			Quit();
 			Network.Disconnect();
 			Network.isMessageQueueRunning = true;
+			Network.incomingPassword = "";
+			Network.maxConnections = 32;
 			all.RemoveAll(go => !go.isPrefab);
 			pendingDestroy.Clear();
 			pendingLevel = null;
@@ -214,7 +216,7 @@ namespace UnityEngine {
 			string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".png");
 			if (!File.Exists(file)) { return null; }
 			byte[] header = new byte[24];
-			using (FileStream s = File.OpenRead(file)) { s.Read(header, 0, 24); }
+			using (FileStream s = File.OpenRead(file)) { s.ReadExactly(header, 0, 24); }
 			int w = header[16] << 24 | header[17] << 16 | header[18] << 8 | header[19];
 			int h = header[20] << 24 | header[21] << 16 | header[22] << 8 | header[23];
 			Texture2D t = new Texture2D(w, h);
