@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -6,19 +5,15 @@ using Xunit;
 /// <summary>ConnectionGUI's own lobby: the test hosts, a second copy of the game joins, and both go to MultiplayerTest.</summary>
 public class ConnectionLobbyTests {
 	const string Host = "click 960 619", Join = "click 960 717", Connect = "click 1392 970", Start = "click 1392 970", Back = "click 528 970";
-	readonly Play play = new Play("Lobby");
+	static readonly LevelData client = new LevelData("ClientMap", 12, 12), host = new LevelData("HostMap", 12, 12);
+	static ConnectionLobbyTests() {
+		client.corePieces[0, 0] = 1;
+		host.corePieces[5, 3] = 4;
+	}
+	readonly Play play = new Play("Lobby", client, host);
 
 	[Fact]
 	public void HostAndClientSendTheirLevelsAndStartTheHostsLevelOnBoth() {
-		string folder = Path.Combine(play.Home, "Documents", "TowerMaster", "Maps");
-		Directory.CreateDirectory(folder);
-		LevelData client = new LevelData("ClientMap", 12, 12);
-		client.corePieces[0, 0] = 1;
-		LevelData host = new LevelData("HostMap", 12, 12);
-		host.corePieces[5, 3] = 4;
-		File.WriteAllText(Path.Combine(folder, "a.txt"), client.WriteLevel());
-		File.WriteAllText(Path.Combine(folder, "b.txt"), host.WriteLevel());
-
 		play.Run("frames 2", Host, Connect, "frames 2");
 		Assert.Contains("\"IP Adress: 127.0.0.1:25000\"", play.Screen());
 		Assert.Contains("\"-\"", play.Screen());
@@ -29,12 +24,12 @@ public class ConnectionLobbyTests {
 			string lobby = peer.Expect(play, "\"Host\"");
 			Peer.Until(play, () => play.Screen().Contains("\"Client1(Without level)\""), "the client in the host's lobby");
 
-			peer.Send(Play.ClickOn(lobby, "a.txt"), Start);
+			peer.Send(Play.ClickOn(lobby, "ClientMap.txt"), Start);
 			Peer.Until(play, () => play.Screen().Contains("\"Client1(With level)\""), "the client's level");
 			Assert.Equal(client.WriteLevel(), ConnectionGUI.clientLevelData);
 
 			int mark = peer.Mark;
-			play.Run(Play.ClickOn(play.Screen(), "b.txt"), Start, "frames 3");
+			play.Run(Play.ClickOn(play.Screen(), "HostMap.txt"), Start, "frames 3");
 			Assert.Equal("MultiplayerTest", Application.loadedLevelName);
 			Assert.Equal("Floor Block", GameObject.Find("Level").GetComponent<Level>().levelObjectTiles[5, 3].levelObjectName);
 			Assert.Null(GameObject.Find("ConnectionGUI"));

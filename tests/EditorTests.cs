@@ -6,7 +6,6 @@ using Xunit;
 public class EditorTests {
 	readonly Play play = new Play("LevelEditor");
 	Level level { get { return GameObject.Find("Level").GetComponent<Level>(); } }
-	string MapFile(string name) { return Path.Combine(play.Home, "Documents", "TowerMaster", "Maps", name + ".txt"); }
 
 	/// <summary>The pixel at the middle of a tile, with the camera where the scene puts it.</summary>
 	static string At(int x, int y) { return (564 + 72 * x) + " " + (972 - 72 * y); }
@@ -91,8 +90,8 @@ public class EditorTests {
 		play.Run(Crusher, "click " + At(3, 0));
 		SaveAs("Plain", "click 820 545");
 		SaveAs("Alt", "click 930 545");
-		LevelData plain = LevelData.LoadLevel(File.ReadAllText(MapFile("Plain")));
-		LevelData alt = LevelData.LoadLevel(File.ReadAllText(MapFile("Alt")));
+		LevelData plain = LevelData.LoadLevel(File.ReadAllText(play.MapFile("Plain")));
+		LevelData alt = LevelData.LoadLevel(File.ReadAllText(play.MapFile("Alt")));
 		Assert.Equal(7, plain.corePieces[3, 0]);
 		Assert.Equal(1, plain.corePieces[0, 0]);
 		Assert.Equal(3, plain.corePieces[3, 2]);
@@ -108,20 +107,15 @@ public class EditorTests {
 
 	[Fact]
 	public void LoadListsTheMapsAndRebuildsOne() {
-		LevelData data = new LevelData("Listed", 12, 12);
-		data.corePieces[0, 0] = 1;
-		data.corePieces[11, 0] = 2;
-		data.corePieces[6, 3] = 4;
-		Directory.CreateDirectory(Path.GetDirectoryName(MapFile("Listed")));
-		File.WriteAllText(MapFile("Listed"), data.WriteLevel());
+		play.Run(Block, "click " + At(6, 3));
+		SaveAs("Listed", "click 820 545");
+		play.Run("click 142 65", "frames 1");
+		Assert.Null(Name(6, 3));
 		string listed = play.Run("click 523 65", "frames 1", "screen");
 		Assert.Contains("\"Listed\"", listed);
 		play.Run("click 1080 240", "frames 1");
 		Assert.DoesNotContain("texture=btn_close", play.Screen());
-		play.Run("click 523 65", "frames 1");
-		string line = System.Array.Find(listed.Split('\n'), l => l.Contains("\"Listed\""));
-		string[] rect = line.Substring(line.IndexOf('(') + 1, line.IndexOf(')') - line.IndexOf('(') - 1).Split(',');
-		play.Run("click " + (int.Parse(rect[0]) + 5) + " " + (int.Parse(rect[1]) + 5), "frames 2");
+		play.Run("click 523 65", "frames 1", Play.ClickOn(listed, "Listed"), "frames 2");
 		Assert.Equal("Floor Block", Name(6, 3));
 		Assert.Null(Name(6, 4));
 		Assert.DoesNotContain("texture=btn_close", play.Screen());

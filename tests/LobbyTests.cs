@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -9,13 +8,7 @@ public class LobbyTests {
 	const string FirstMap = "click 1100 665", FirstServer = "click 700 160", ListConnect = "click 1350 448", ManualConnect = "click 1350 970";
 	static readonly string[] Clear = Enumerable.Repeat("key Backspace", 12).ToArray();
 
-	readonly Play play = new Play("NewLobby");
-
-	void SaveMap(string name) {
-		string folder = Path.Combine(play.Home, "Documents", "TowerMaster", "Maps");
-		Directory.CreateDirectory(folder);
-		File.WriteAllText(Path.Combine(folder, name + ".txt"), new LevelData(name, 12, 12).WriteLevel());
-	}
+	readonly Play play = new Play("NewLobby", new LevelData("Ruins", 12, 12));
 
 	/// <summary>Hosts as Ann, with a password typed in when one is given.</summary>
 	void HostAsAnn(string password) {
@@ -31,7 +24,6 @@ public class LobbyTests {
 
 	[Fact]
 	public void AJoinerFoundOnTheListMeetsTheHostAndBothStartTheMatch() {
-		SaveMap("Ruins");
 		HostAsAnn(null);
 		Assert.Contains("\"Ann\" style=label color=", play.Screen());
 		using (Peer bob = new Peer(play, "NewLobby")) {
@@ -101,7 +93,6 @@ public class LobbyTests {
 
 	[Fact]
 	public void TheMusicFadesInStaysAsOneCopyAndGoesOutsideTheLobbyAndMatch() {
-		SaveMap("Ruins");
 		play.Run("frames 50");
 		Assert.InRange(GameObject.Find("Music").GetComponent<AudioSource>().volume, 0.4f, 0.6f);
 		HostAsAnn(null);

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -6,22 +5,18 @@ using Xunit;
 /// <summary>A whole match: the test hosts as Ann, a second copy of the game joins as Bob.</summary>
 public class MatchTests {
 	const string Surrender = "click 60 25";
-	readonly Play play = new Play("NewLobby");
+	readonly Play play = new Play("NewLobby", Map("Plain", -1), Map("Spikes", 1));
 
-	void SaveMap(string name, int crusherAt) {
+	static LevelData Map(string name, int crusherAt) {
 		LevelData data = new LevelData(name, 12, 12);
 		data.corePieces[0, 0] = 1;
 		data.corePieces[11, 0] = 2;
 		for (int x = 1; x < 11; x++) { data.corePieces[x, 0] = x == crusherAt ? 7 : 3; }
-		string folder = Path.Combine(play.Home, "Documents", "TowerMaster", "Maps");
-		Directory.CreateDirectory(folder);
-		File.WriteAllText(Path.Combine(folder, name + ".txt"), data.WriteLevel());
+		return data;
 	}
 
 	[Fact]
 	public void TwoPlayersPlayBothMapsAndComeBackToTheLobby() {
-		SaveMap("Plain", -1);
-		SaveMap("Spikes", 1);
 		string[] clear = Enumerable.Repeat("key Backspace", 12).ToArray();
 		play.Run("frames 2", "click 900 660", "click 1100 610");
 		play.Run(clear);

@@ -14,11 +14,24 @@ public class Play {
 	public readonly Runner runner;
 	public readonly string Home = Directory.CreateTempSubdirectory("home").FullName;
 
-	public Play(string scene) {
+	/// <summary>Starts the scene; the maps given are first put where the editor saves its maps.</summary>
+	public Play(string scene, params LevelData[] maps) {
 		Environment.SetEnvironmentVariable("HOME", Home);
 		Console.SetOut(output);
+		if (maps.Length > 0) {
+			runner = new Runner("LevelEditor", false);
+			Run("frames 2", "click 337 65", "click 1000 510");
+			Run(Enumerable.Repeat("key Backspace", 9).ToArray());
+			Run("type probe", "click 820 545", "frames 1");
+			string probe = MapFile("probe");
+			File.Delete(probe);
+			foreach (LevelData map in maps) { File.WriteAllText(Path.Combine(Path.GetDirectoryName(probe), map.levelName + ".txt"), map.WriteLevel()); }
+		}
 		runner = new Runner(scene, false);
 	}
+
+	/// <summary>A saved map, found under the home folder by its name.</summary>
+	public string MapFile(string name) { return Directory.GetFiles(Home, name + ".txt", SearchOption.AllDirectories).Single(); }
 
 	/// <summary>Runs the lines of a command script and gives what they printed.</summary>
 	public string Run(params string[] lines) {
