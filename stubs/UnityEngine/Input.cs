@@ -48,9 +48,10 @@ namespace UnityEngine {
 			Queue(EventType.KeyUp, key, '\0', 0);
 		}
 		public static void Type(char c) { Queue(EventType.KeyDown, KeyCode.None, c, 0); }
-		/// <summary>Mouse positions are screen pixels from the top-left, as GUI rects are.</summary>
+		/// <summary>Mouse positions are screen pixels from the top-left, as GUI rects are; a press or release
+		/// puts the pointer there at once, only a move counts as motion.</summary>
 		public static void MouseDown(float x, float y, int button) {
-			MouseMove(x, y);
+			mouse = new Vector2(x, y);
 			held.Add(KeyCode.Mouse0 + button); down.Add(KeyCode.Mouse0 + button);
 			Queue(EventType.MouseDown, KeyCode.None, '\0', button);
 		}
@@ -61,7 +62,7 @@ namespace UnityEngine {
 			Queue(dragging ? EventType.MouseDrag : EventType.MouseMove, KeyCode.None, '\0', 0);
 		}
 		public static void MouseUp(float x, float y, int button) {
-			MouseMove(x, y);
+			mouse = new Vector2(x, y);
 			held.Remove(KeyCode.Mouse0 + button); up.Add(KeyCode.Mouse0 + button);
 			Queue(EventType.MouseUp, KeyCode.None, '\0', button);
 		}
