@@ -42,11 +42,9 @@ namespace UnityEngine {
 		public string name = "";
 		public GUIStyleState normal = new GUIStyleState();
 		public GUIStyleState active = new GUIStyleState();
-		public GUIStyleState hover = new GUIStyleState();
 		public int fontSize;
 		public TextAnchor alignment;
 		public float fixedWidth, fixedHeight;
-		public bool wordWrap;
 		public GUIStyle() { }
 		public GUIStyle(string name) { this.name = name; }
 		/// <summary>Lines of wrapped text: a character is half the font size wide, a line 1.2 times its height.</summary>

@@ -269,20 +269,13 @@ namespace UnityEngine {
 
 		public Coroutine StartCoroutine(string methodName) {
 			MethodInfo m = FindMethod(GetType(), methodName);
-			return StartCoroutine((IEnumerator)m.Invoke(this, null), methodName);
+			return StartCoroutine((IEnumerator)m.Invoke(this, null));
 		}
-		public Coroutine StartCoroutine(IEnumerator routine) { return StartCoroutine(routine, null); }
-		Coroutine StartCoroutine(IEnumerator routine, string name) {
-			Coroutine c = new Coroutine { routine = routine, name = name, owner = this };
+		public Coroutine StartCoroutine(IEnumerator routine) {
+			Coroutine c = new Coroutine { routine = routine };
 			coroutines.Add(c);
 			c.Step();
 			return c;
-		}
-		public void StopCoroutine(string methodName) {
-			foreach (Coroutine c in coroutines) { if (c.name == methodName) { c.done = true; } }
-		}
-		public void StopAllCoroutines() {
-			foreach (Coroutine c in coroutines) { c.done = true; }
 		}
 	}
 
@@ -294,8 +287,6 @@ namespace UnityEngine {
 
 	public sealed class Coroutine : YieldInstruction {
 		internal IEnumerator routine;
-		internal string name;
-		internal MonoBehaviour owner;
 		internal bool done;
 		internal int resumeFrame;
 		internal float resumeTime;
