@@ -32,6 +32,7 @@ public class MultiplayerLevel : MonoBehaviour {
 	private NetworkPlayer scoreFastestPlayer;
 	private NetworkPlayer scoreMostDeathsPlayer;
 	private NetworkPlayer scoreMostKillsPlayer;
+	private bool scoresReceived;
 	
 	// Use this for initialization
 	void Start () {
@@ -168,7 +169,7 @@ public class MultiplayerLevel : MonoBehaviour {
 
 	private string GetPlayerName(NetworkPlayer player) {
 		Dictionary<NetworkPlayer, PlayerData> data = GetPlayerData();
-		return data != null && data.ContainsKey(player) ? data[player].playerName : "-";
+		return scoresReceived && data != null && data.ContainsKey(player) ? data[player].playerName : "-";
 	}
 	
 	void OnGUI () {
@@ -391,6 +392,7 @@ public class MultiplayerLevel : MonoBehaviour {
 		scoreFastestPlayer = fastestPlayer;
 		scoreMostDeathsPlayer = mostDeathsPlayer;
 		scoreMostKillsPlayer = mostKillsPlayer;
+		scoresReceived = true;
 
 		displayScores = true;
 	}

@@ -38,6 +38,8 @@ public class MatchTests {
 			Assert.Contains("\"Ann\" color", play.Screen());
 			bob.Expect(play, "\"Floor 1 of 2\"", started);
 			Peer.Until(play, () => play.Screen().Contains("text \"Bob\" at (0.0, 2.4, 0.0)"), "Bob's label at the start");
+			play.Run("hold Tab 2");
+			Assert.Equal(3, play.Screen().Split('\n').Count(l => l.Contains(": -\" style=label")));
 
 			bob.Send(Surrender);
 			play.Run("hold RightArrow 280");
@@ -51,6 +53,7 @@ public class MatchTests {
 
 			Peer.Until(play, () => play.Screen().Contains("\"Floor 2 of 2\""), "the second map");
 			bob.Expect(play, "\"Floor 2 of 2\"");
+			bob.Expect(play, "camera at (-0.0, 3.2, 12.0)");
 			bob.Send("hold RightArrow 60");
 			Peer.Until(play, () => play.Screen().Contains("texture=icon_Spiked_crusher"), "Bob's death notice");
 			Assert.Contains("\"Bob\" style=label", play.Screen());

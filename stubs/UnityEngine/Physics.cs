@@ -14,6 +14,13 @@ namespace UnityEngine {
 		/// <summary>False where the collider has no shape.</summary>
 		internal virtual bool Box(out Vector3 min, out Vector3 max) { min = max = Vector3.zero; return false; }
 		internal bool Live { get { return enabled && !destroyed && gameObject.InScene; } }
+		/// <summary>Given to Destroy, itself or an object above it: it is gone before the next physics step.</summary>
+		bool Doomed {
+			get {
+				for (Transform t = transform; t != null; t = t.parent) { if (Scene.pendingDestroy.Contains(t.gameObject)) { return true; } }
+				return Scene.pendingDestroy.Contains(this);
+			}
+		}
 		internal static bool Box(Transform t, Vector3 center, Vector3 size, out Vector3 min, out Vector3 max) {
 			Vector3 s = t.lossyScale;
 			s = new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z));
@@ -33,14 +40,15 @@ namespace UnityEngine {
 		}
 
 		static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
-		/// <summary>Enter on the first frame a trigger overlaps a character controller, Stay after, Exit when they part.</summary>
+		/// <summary>Enter on the first frame a trigger overlaps a character controller, Stay after, Exit when they part;
+		/// a collider waiting for its destruction takes no part.</summary>
 		internal static void SendTriggers() {
 			List<Collider> triggers = new List<Collider>();
 			List<CharacterController> controllers = new List<CharacterController>();
 			foreach (GameObject go in Scene.Objects()) {
 				foreach (Component c in go.components) {
 					Collider col = c as Collider;
-					if (col == null || !col.Live) { continue; }
+					if (col == null || !col.Live || col.Doomed) { continue; }
 					if (col is CharacterController) { controllers.Add((CharacterController)col); } else if (col.isTrigger) { triggers.Add(col); }
 				}
 			}
@@ -52,7 +60,7 @@ namespace UnityEngine {
 			}
 			foreach (KeyValuePair<Collider, Collider> pair in now) { Send(pair, touching.Contains(pair) ? "OnTriggerStay" : "OnTriggerEnter"); }
 			foreach (KeyValuePair<Collider, Collider> pair in touching) {
-				if (!now.Contains(pair) && pair.Key.Live && pair.Value.Live) { Send(pair, "OnTriggerExit"); }
+				if (!now.Contains(pair) && pair.Key.Live && pair.Value.Live && !pair.Key.Doomed && !pair.Value.Doomed) { Send(pair, "OnTriggerExit"); }
 			}
 			touching = now;
 		}
