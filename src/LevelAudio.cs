@@ -22,8 +22,9 @@ public class LevelAudio : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		if ( !scenesWithGameMusic.Contains( Application.loadedLevelName ) ) {
-			// This runs every frame while outside a music scene, so it starts a new FadeOut
-			// coroutine each frame until the object is destroyed.
+			// Starts the fade-out once: the disabled behaviour updates no more, while its
+			// FadeOut coroutine goes on until the object is destroyed.
+			enabled = false;
 			StartCoroutine( "FadeOut" );
 		}
 	}
@@ -43,7 +44,7 @@ public class LevelAudio : MonoBehaviour {
 	private IEnumerator FadeOut() {
 		float startVolume = audio.volume;
 			
-		for ( int i = 0; i < 100; ++i ) {
+		for ( int i = 0; i <= 100; ++i ) {
 			audio.volume = startVolume * ( ( 100 - i ) / 100f );
 			yield return 0;
 		}

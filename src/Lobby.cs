@@ -214,13 +214,13 @@ public class Lobby : MonoBehaviour
 		GUIBox.GUIDrawTexture(new Vector2(664, 729), textures["password"]);
 		GUIBox.GUIDrawTexture(new Vector2(778, 838), textures["remotePort"]);
 		
-		// Keeps the name from before this frame's edit; while it differs from serverName the
-		// server name is rebuilt from the player name, e.g. "Ann" gives "Ann's server".
+		// Keeps the name from before this frame's edit; when the edit changed the player name the
+		// server name is rebuilt from it, e.g. "Ann" gives "Ann's server", else it keeps what was typed.
 		String original = playerName;
 		
 		playerName = GUIBox.GUITextField (new Vector2(914, 562), playerName, textures["textFieldLarge"]);
 		
-		if(original != serverName) {
+		if(original != playerName) {
 			serverName = playerName + "'s server";
 		}
 		serverName = GUIBox.GUITextField (new Vector2(914, 649), serverName, textures["textFieldLarge"]);

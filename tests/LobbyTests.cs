@@ -10,11 +10,12 @@ public class LobbyTests {
 
 	readonly Play play = new Play("NewLobby", new LevelData("Ruins", 12, 12));
 
-	/// <summary>Hosts as Ann, with a password typed in when one is given.</summary>
-	void HostAsAnn(string password) {
+	/// <summary>Hosts as Ann, with a server name and a password typed in when they are given.</summary>
+	void HostAsAnn(string password, string serverName = null) {
 		play.Run("frames 2", Host, "click 1100 610");
 		play.Run(Clear);
 		play.Run("type Ann");
+		if (serverName != null) { play.Run(Nickname("1100 700", serverName)); }
 		if (password != null) { play.Run("click 1100 790", "type " + password); }
 		play.Run(HostServer, "frames 2");
 	}
@@ -24,12 +25,12 @@ public class LobbyTests {
 
 	[Fact]
 	public void AJoinerFoundOnTheListMeetsTheHostAndBothStartTheMatch() {
-		HostAsAnn(null);
+		HostAsAnn(null, "Ann's castle");
 		Assert.Contains("\"Ann\" style=label color=", play.Screen());
 		using (Peer bob = new Peer(play, "NewLobby")) {
 			bob.Send("frames 2", Join);
 			bob.Send(Nickname("950 80", "Bob"));
-			bob.Expect(play, "\"Ann's server\"");
+			bob.Expect(play, "\"Ann's castle\"");
 			bob.Send(FirstServer, ListConnect);
 			string lobby = bob.Expect(play, "\"Bob\" style=label color=RGBA(0.49");
 			Assert.Contains("\"Ann\" style=label color=RGBA(0.00, 0.00, 0.00", lobby.Substring(lobby.LastIndexOf("screen ")));
@@ -105,8 +106,12 @@ public class LobbyTests {
 		Assert.True(((LevelAudio)Object.FindObjectsOfType(typeof(LevelAudio))[0]).audio.volume > 0.9f);
 		play.Run(Back, "frames 2", "click 900 860", "frames 50");
 		Assert.Equal("MainMenu", Application.loadedLevelName);
-		Assert.Equal(1, Music());
-		play.Run("frames 60");
+		float volume = 1;
+		for (int i = 0; i < 100 && Music() == 1; i++) {
+			volume = GameObject.Find("Music").GetComponent<AudioSource>().volume;
+			play.Run("frames 1");
+		}
 		Assert.Equal(0, Music());
+		Assert.Equal(0f, volume);
 	}
 }
