@@ -2,12 +2,17 @@ using UnityEngine;
 using System.Collections.Generic;
 
 /// <summary>
-/// Adds two footstep events per run cycle in Start. The events call PlayFootStep on this object.
+/// Adds two footstep events per run cycle in Start, once per clip. The events call PlayFootStep on this object.
 /// </summary>
 public class CharacterAudioController : MonoBehaviour {
     public List<AudioClip> walkSounds = new List<AudioClip>();
 
     public void Start() {
+        // The clip is shared, so the first character to start adds the footsteps for all.
+        if (System.Array.Exists(animation["Run"].clip.events, e => e.functionName == "PlayFootStep")) {
+            return;
+        }
+
         AnimationEvent footStepEvent = new AnimationEvent();
         footStepEvent.functionName = "PlayFootStep";          
         footStepEvent.time = 0.17f; 

@@ -110,8 +110,8 @@ public class ConnectionGUI : MonoBehaviour {
       }
 
       if (GUI.Button(new Rect(650 * scaleFactorX, 650 * scaleFactorY, 150 * scaleFactorX, 80 * scaleFactorY), string.Empty, skin.GetStyle("ConnectButton"))) {
-        // The 32 passed here is the connection limit for this server start.
-        Network.InitializeServer(32, listenPort, useNAT);
+        // The 1 passed here is the connection limit for this server start: one client, as Start needs.
+        Network.InitializeServer(1, listenPort, useNAT);
         // Sends to every GameObject, and SendMessage does nothing where there is no receiver.
         Object[] objects = FindObjectsOfType(typeof(GameObject));
         foreach (GameObject go in objects) {
@@ -123,8 +123,8 @@ public class ConnectionGUI : MonoBehaviour {
       int parsedPort;
       // Input that does not parse keeps the previous port, so the field cannot be cleared into an
       // invalid value.
-      if (int.TryParse(GUI.TextField(new Rect(675 * scaleFactorX, 480 * scaleFactorY, 50 * scaleFactorX, 50 * scaleFactorY), remotePort.ToString(), skin.GetStyle("lobbytextfield") ), out parsedPort)) {
-        remotePort = parsedPort;
+      if (int.TryParse(GUI.TextField(new Rect(675 * scaleFactorX, 480 * scaleFactorY, 50 * scaleFactorX, 50 * scaleFactorY), listenPort.ToString(), skin.GetStyle("lobbytextfield") ), out parsedPort)) {
+        listenPort = parsedPort;
       }
       nickname = GUI.TextField(new Rect(410 * scaleFactorX, 550 * scaleFactorY, 150 * scaleFactorX, 50 * scaleFactorY), nickname, skin.GetStyle("lobbytextfield"));
     } else {
@@ -189,9 +189,9 @@ public class ConnectionGUI : MonoBehaviour {
             Network.RemoveRPCsInGroup(0);
             Network.RemoveRPCsInGroup(1);
             string levelDataToSend = levelData;
-            // AllBuffered also runs LoadLevel on the host itself. The post-increment sends the
-            // current prefix and then advances it.
-            networkView.RPC("LoadLevel", RPCMode.AllBuffered, levelDataToSend, lastLevelPrefix++);
+            // AllBuffered also runs LoadLevel on the host itself. The pre-increment advances the
+            // prefix and sends the new one, which LoadLevel keeps as the last.
+            networkView.RPC("LoadLevel", RPCMode.AllBuffered, levelDataToSend, ++lastLevelPrefix);
           }
         }
       }
@@ -243,9 +243,8 @@ public class ConnectionGUI : MonoBehaviour {
 
     int fileCount = (dirInfo != null) ? dirInfo.Length : 0;
 
-    // The content height is unscaled while the buttons use scaled spacing, so these can disagree
-    // at non-1000x768 sizes.
-    scrollPosition = GUI.BeginScrollView(new Rect(530 * scaleFactorX, 490 * scaleFactorY, 198 * scaleFactorX, 110 * scaleFactorY), scrollPosition, new Rect(0, 0, 180, fileCount * 40));
+    // The content height uses the same scaled spacing as the buttons.
+    scrollPosition = GUI.BeginScrollView(new Rect(530 * scaleFactorX, 490 * scaleFactorY, 198 * scaleFactorX, 110 * scaleFactorY), scrollPosition, new Rect(0, 0, 180, fileCount * scaleFactorY * 40));
     for (int i = 0; i < fileCount; i++) {
       if (GUI.Button(new Rect(0, i * scaleFactorY * 40, 180 * scaleFactorX, 40 * scaleFactorY), System.IO.Path.GetFileName(dirInfo[i]), skin.GetStyle("LevelButton"))) {
         selectedFilename = dirInfo[i];

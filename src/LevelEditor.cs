@@ -209,7 +209,10 @@ public class LevelEditor : MonoBehaviour {
 							// Trap floors cannot be placed at the bottom nor over a trap
 							if (cursorTileCoordinates.y == 0) {
 								// Early return also skips the ghost update for this frame, which
-								// is harmless because it refreshes next frame.
+								// is harmless because it refreshes next frame; the press is reset
+								// first, as on every release.
+								mouseDownInEditorArea = false;
+								currentOperation = Operation.None;
 								return;
 							}
 							if (level.ValidTileCoordinates((int) cursorTileCoordinates.x, (int) cursorTileCoordinates.y - 1)) {
@@ -224,6 +227,8 @@ public class LevelEditor : MonoBehaviour {
 									case "Swinging axe":
 									case "Dropping ceiling":
 									case "Floor Block":
+										mouseDownInEditorArea = false;
+										currentOperation = Operation.None;
 										return;
 									}
 								}
@@ -648,9 +653,9 @@ public class LevelEditor : MonoBehaviour {
 				}
 				LevelObject currentLevelObject = level.GetLevelObjectAtTile(x, y);
 				if (currentLevelObject != null) {
-					// Overlapping an object of the same name counts as a clash, so the same type
-					// can't be stacked on itself.
-					if (levelObject.levelObjectName == currentLevelObject.levelObjectName) {
+					// Overlapping another object of the same name counts as a clash, so the same
+					// type can't be stacked on itself.
+					if (currentLevelObject != levelObject && levelObject.levelObjectName == currentLevelObject.levelObjectName) {
 						return false;
 					}
 					// Removable objects don't block placement.

@@ -56,6 +56,10 @@ public class MultiplayerLevel : MonoBehaviour {
 		LoadLevelWithIndex(0);
 
 		Dictionary<NetworkPlayer, PlayerData> data = GetPlayerData();
+		// A level that failed to load has ended the connection.
+		if(data == null) {
+			return;
+		}
 
 		List<NetworkPlayer> players = new List<NetworkPlayer>(data.Keys);
 		scoreBoardData.InitializeScore(players);
@@ -133,7 +137,10 @@ public class MultiplayerLevel : MonoBehaviour {
 			
 			yOffset += iconPosition.height + 5;
 			
-			deathNotification.timeRemaining -= Time.deltaTime;
+			// OnGUI runs for several events a frame; the time counts down once, on the repaint.
+			if(Event.current.type == EventType.Repaint) {
+				deathNotification.timeRemaining -= Time.deltaTime;
+			}
 			if(deathNotification.timeRemaining <= 0.0f) {
 				deathNotificationsToRemove.Add(deathNotification);
 			}
@@ -173,6 +180,11 @@ public class MultiplayerLevel : MonoBehaviour {
 	}
 	
 	void OnGUI () {
+		// Start found no server or client and is loading the lobby.
+		if(serverObject == null) {
+			return;
+		}
+
 		if(Event.current.keyCode == KeyCode.Tab || Event.current.character == '\t') {
 			Event.current.Use();
 		}
@@ -260,9 +272,10 @@ public class MultiplayerLevel : MonoBehaviour {
 	private NetworkPlayer GetRoundArchitect() {
 		Dictionary<NetworkPlayer, PlayerData> data = GetPlayerData();
 		
-		List<NetworkPlayer> players = new List<NetworkPlayer>(data.Keys);
+		List<PlayerData> playerData = new List<PlayerData>(data.Values);
+		playerData.Sort();
 
-		return players[levelIndex];
+		return playerData[levelIndex].networkPlayer;
 	}
 
 	public void PlayerDied(Player player, Trap trap) {
@@ -307,6 +320,7 @@ public class MultiplayerLevel : MonoBehaviour {
 			if(clientObject.IsConnected) {
 				clientObject.Disconnect();
 			}
+			return;
 		}
 
 		Dictionary<NetworkPlayer, PlayerData> data = null;

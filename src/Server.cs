@@ -45,8 +45,8 @@ public class Server : MonoBehaviour {
 		Network.incomingPassword = requiredPassword;
 		
 		// Start the server with the specific properties
-		// (32 connections, listen on the specific port, and use NAT)
-		NetworkConnectionError result = Network.InitializeServer(32, listenPort, useNAT);
+		// (the connection limit that NetworkHandler set, listen on the specific port, and use NAT)
+		NetworkConnectionError result = Network.InitializeServer(Network.maxConnections, listenPort, useNAT);
 		Debug.Log("Server connection response: " + result);
 		
 		// Register the game on the master server.

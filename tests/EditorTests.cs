@@ -46,6 +46,9 @@ public class EditorTests {
 		Assert.Equal("Floor Plateau", Name(2, 0));
 		Assert.Null(Name(5, 2));
 		Assert.Equal("Trap floor", Name(6, 2));
+		// A refused drop ends the press: a later click on the toolbox, over tile (11,5) once the view has moved, places nothing.
+		play.Run("click " + At(2, 0), "hold LeftArrow 60", "click 1700 600", "frames 1");
+		Assert.Null(Name(11, 5));
 	}
 
 	[Fact]
@@ -66,6 +69,9 @@ public class EditorTests {
 		play.Run("down " + At(6, 0), "move " + At(6, 11), "up " + At(6, 11), "frames 1");
 		Assert.Equal("Spiked crusher", Name(6, 0));
 		Assert.Null(Name(6, 11));
+		play.Run("down " + At(6, 0), "move " + At(6, 1), "up " + At(6, 1), "frames 1");
+		Assert.Equal("Floor Plateau", Name(6, 0));
+		Assert.Equal("Spiked crusher", Name(6, 2));
 	}
 
 	[Fact]

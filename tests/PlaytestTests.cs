@@ -25,6 +25,8 @@ public class PlaytestTests {
 		Assert.Equal(CharacterState.Run, player.characterState);
 		Assert.Contains("sound footstep", ran);
 		Assert.True(body.IsPlaying("Run"));
+		play.Run("click 1583 65", "frames 2", "click 1583 65", "frames 2");
+		Assert.Equal(ran.Split("sound footstep").Length, play.Run("hold RightArrow 60").Split("sound footstep").Length);
 
 		play.Run("key Space", "frames 10");
 		Assert.True(player.transform.position.y > 1.2f);

@@ -15,9 +15,10 @@ namespace UnityEngine {
 	public class AnimationClip : Object {
 		public float length;
 		public WrapMode wrapMode;
-		internal List<AnimationEvent> events = new List<AnimationEvent>();
+		List<AnimationEvent> eventList = new List<AnimationEvent>();
 		public AnimationClip(string name, float length, WrapMode wrapMode) { this.name = name; this.length = length; this.wrapMode = wrapMode; }
-		public void AddEvent(AnimationEvent evt) { events.Add(evt); }
+		public AnimationEvent[] events { get { return eventList.ToArray(); } }
+		public void AddEvent(AnimationEvent evt) { eventList.Add(evt); }
 	}
 
 	public class AnimationState {
@@ -80,7 +81,7 @@ namespace UnityEngine {
 			}
 		}
 		void Fire(AnimationState s, float from, float to) {
-			foreach (AnimationEvent e in s.clip.events.ToArray()) {
+			foreach (AnimationEvent e in s.clip.events) {
 				bool passed = to >= from ? e.time > from && e.time <= to : e.time < from && e.time >= to;
 				if (passed) { gameObject.SendMessage(e.functionName, null, SendMessageOptions.DontRequireReceiver); }
 			}

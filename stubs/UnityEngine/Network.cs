@@ -154,7 +154,7 @@ namespace UnityEngine {
 		public static void SetSendingEnabled(int group, bool enabled) { if (enabled) { sendingDisabled.Remove(group); } else { sendingDisabled.Add(group); } }
 		public static void SetLevelPrefix(int prefix) { levelPrefix = prefix; }
 
-		/// <summary>Listens on 127.0.0.1 only.</summary>
+		/// <summary>Listens on 127.0.0.1 only; the count given becomes maxConnections.</summary>
 		public static NetworkConnectionError InitializeServer(int connections, int port, bool useNat) {
 			if (state != NetworkPeerType.Disconnected) { return NetworkConnectionError.AlreadyConnectedToAnotherServer; }
 			try {
@@ -171,7 +171,7 @@ namespace UnityEngine {
 			});
 			t.IsBackground = true;
 			t.Start();
-			maxConnections = Math.Min(maxConnections, connections);
+			maxConnections = connections;
 			listenPort = port;
 			state = NetworkPeerType.Server;
 			me = 0;
@@ -207,13 +207,14 @@ namespace UnityEngine {
 		}
 
 		public static void Disconnect() { Disconnect(200); }
-		/// <summary>A server says goodbye to its clients and stops listening; a client leaves and hears OnDisconnectedFromServer.</summary>
+		/// <summary>A server says goodbye to its clients and stops listening; a client leaves; either hears OnDisconnectedFromServer.</summary>
 		public static void Disconnect(int timeout) {
 			if (state == NetworkPeerType.Server) {
 				foreach (Connection c in clients) { c.Send("BYE"); c.Close(); }
 				clients.Clear();
 				listener.Stop();
 				listener = null;
+				localEvents.Add("OnDisconnectedFromServer");
 			} else if (server != null) {
 				server.Send("BYE");
 				server.Close();
