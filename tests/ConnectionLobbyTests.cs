@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -59,7 +58,7 @@ public class ConnectionLobbyTests {
 		for (int i = 0; i < 4; i++) { File.WriteAllText(play.MapFile("HostMap").Replace("HostMap", "Spare" + i), host.WriteLevel()); }
 		play.Run("move 1207 766", "scroll 10", "frames 1");
 		string lastMap = play.Screen().Split('\n').Last(l => l.Contains("style=LevelButton"));
-		int[] r = Regex.Match(lastMap, @"\((\d+),(\d+),(\d+),(\d+)\)").Groups.Cast<Group>().Skip(1).Select(g => int.Parse(g.Value)).ToArray();
+		int[] r = Play.Rect(lastMap);
 		Assert.True(r[1] + r[3] <= 689 + 155, "the last of six maps scrolls into the list: " + lastMap);
 		play.Run(Back, "frames 2");
 		Assert.False(Network.isServer);

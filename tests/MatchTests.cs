@@ -34,13 +34,18 @@ public class MatchTests {
 		return peer.Expect(play, "\"Spikes\"");
 	}
 
+	/// <summary>Ann picks her map, then waits until every player has one and Start is ready.</summary>
+	void AnnPicks(string map) {
+		play.Run(Play.ClickOn(play.Screen(), map));
+		Peer.Until(play, () => play.Screen().Contains("texture=btn_start\n"), "every map picked");
+	}
+
 	[Fact]
 	public void TwoPlayersPlayBothMapsAndComeBackToTheLobby() {
 		HostAsAnn();
 		using (Peer bob = new Peer(play, "NewLobby")) {
 			bob.Send(Play.ClickOn(Join(bob, "Bob"), "Spikes"));
-			play.Run(Play.ClickOn(play.Screen(), "Plain"));
-			Peer.Until(play, () => play.Screen().Contains("texture=btn_start\n"), "every map picked");
+			AnnPicks("Plain");
 			int started = bob.Mark;
 			play.Run("click 1300 960", "frames 3");
 
@@ -87,8 +92,7 @@ public class MatchTests {
 		HostAsAnn();
 		using (Peer bob = new Peer(play, "NewLobby")) {
 			bob.Send(Play.ClickOn(Join(bob, "Bob"), "Plain"));
-			play.Run(Play.ClickOn(play.Screen(), "Broken"));
-			Peer.Until(play, () => play.Screen().Contains("texture=btn_start\n"), "every map picked");
+			AnnPicks("Broken");
 			int mark = bob.Mark;
 			Assert.Contains("scene NewMultiplayerLevel", play.Run("click 1300 960", "frames 1"));
 			Peer.Until(play, () => Application.loadedLevelName == "NewLobby", "the lobby");
@@ -109,8 +113,7 @@ public class MatchTests {
 			bob.Expect(play, "\"Ann's server\"");
 			bob.Send("click 700 160", "click 1350 448");
 			bob.Send(Play.ClickOn(bob.Expect(play, "\"Spikes\""), "Plain"));
-			play.Run(Play.ClickOn(play.Screen(), "Plain"));
-			Peer.Until(play, () => play.Screen().Contains("texture=btn_start\n"), "every map picked");
+			AnnPicks("Plain");
 			play.Run("click 1300 960", "frames 3");
 			bob.Expect(play, "\"Floor 1 of 3\"");
 			cid.Expect(play, "\"Floor 1 of 3\"");

@@ -43,8 +43,12 @@ public class Play {
 
 	/// <summary>A click in the middle of the last control on the screen that shows the text.</summary>
 	public static string ClickOn(string screen, string text) {
-		string line = screen.Split('\n').Last(l => l.Contains("\"" + text + "\""));
-		int[] r = Regex.Match(line, @"\((-?\d+),(-?\d+),(\d+),(\d+)\)").Groups.Cast<Group>().Skip(1).Select(g => int.Parse(g.Value)).ToArray();
+		int[] r = Rect(screen.Split('\n').Last(l => l.Contains("\"" + text + "\"")));
 		return "click " + (r[0] + r[2] / 2) + " " + (r[1] + r[3] / 2);
+	}
+
+	/// <summary>The x, y, width and height of the control that a screen line shows.</summary>
+	public static int[] Rect(string line) {
+		return Regex.Match(line, @"\((-?\d+),(-?\d+),(\d+),(\d+)\)").Groups.Cast<Group>().Skip(1).Select(g => int.Parse(g.Value)).ToArray();
 	}
 }
