@@ -10,13 +10,13 @@ public class CharacterAnimationController : MonoBehaviour {
   private const float tiredInterval = 2.5f;
   private const float tiredDuration = 2.5f;
 
-  public delegate void TauntAnimtionEndedDelegate();
-  public delegate void VictoryAnimtionEndedDelegate();
-	public delegate void DeadAnimtionEndedDelegate();
+  public delegate void TauntAnimationEndedDelegate();
+  public delegate void VictoryAnimationEndedDelegate();
+	public delegate void DeadAnimationEndedDelegate();
 
-	public TauntAnimtionEndedDelegate OnTauntAnimationEnded;
-	public VictoryAnimtionEndedDelegate OnVictoryAnimationEnded;
-	public DeadAnimtionEndedDelegate OnDeadAnimationEnded;
+	public TauntAnimationEndedDelegate OnTauntAnimationEnded;
+	public VictoryAnimationEndedDelegate OnVictoryAnimationEnded;
+	public DeadAnimationEndedDelegate OnDeadAnimationEnded;
 
   public CharacterState newState;
   private CharacterState lastState;

@@ -172,8 +172,8 @@ public class ConnectionGUI : MonoBehaviour {
         if (Network.connections.Length > 0) {
           for (int i = 0; i < Network.connections.Length; i++) {
             // This marks whether a client has sent its own map, not whether the host picked one.
-            string x = string.IsNullOrEmpty(clientLevelData) ? "(Without level)" : "(With level)";
-            GUI.Label(new Rect((280 * scaleFactorX), ((500 * scaleFactorY) + i * 40), 250 * scaleFactorX, 80 * scaleFactorY), (Network.connections.Length == 1) ? "Client" + (i + 1) + x: "-" ,skin.GetStyle("lobbytextfield"));
+            string levelState = string.IsNullOrEmpty(clientLevelData) ? "(Without level)" : "(With level)";
+            GUI.Label(new Rect((280 * scaleFactorX), ((500 * scaleFactorY) + i * 40), 250 * scaleFactorX, 80 * scaleFactorY), (Network.connections.Length == 1) ? "Client" + (i + 1) + levelState: "-" ,skin.GetStyle("lobbytextfield"));
           }
         } else {
           GUI.Label(new Rect((280 * scaleFactorX), 500 * scaleFactorY, 250 * scaleFactorX, 80 * scaleFactorY), (Network.connections.Length == 1) ? "Client1" : "-" ,skin.GetStyle("lobbytextfield"));
@@ -235,19 +235,19 @@ public class ConnectionGUI : MonoBehaviour {
     // The folder is under the user's Personal folder. If it is missing, GetFiles throws, the error
     // is swallowed and an empty list is shown.
     string fullDirPath = myDocumentsPath + "/TowerMaster/Maps/";
-    string[] dirInfo = null;
+    string[] filePaths = null;
     try {
-      dirInfo = System.IO.Directory.GetFiles(fullDirPath);
+      filePaths = System.IO.Directory.GetFiles(fullDirPath);
     } catch (System.Exception) {
     }
 
-    int fileCount = (dirInfo != null) ? dirInfo.Length : 0;
+    int fileCount = (filePaths != null) ? filePaths.Length : 0;
 
     // The content height uses the same scaled spacing as the buttons.
     scrollPosition = GUI.BeginScrollView(new Rect(530 * scaleFactorX, 490 * scaleFactorY, 198 * scaleFactorX, 110 * scaleFactorY), scrollPosition, new Rect(0, 0, 180, fileCount * scaleFactorY * 40));
     for (int i = 0; i < fileCount; i++) {
-      if (GUI.Button(new Rect(0, i * scaleFactorY * 40, 180 * scaleFactorX, 40 * scaleFactorY), System.IO.Path.GetFileName(dirInfo[i]), skin.GetStyle("LevelButton"))) {
-        selectedFilename = dirInfo[i];
+      if (GUI.Button(new Rect(0, i * scaleFactorY * 40, 180 * scaleFactorX, 40 * scaleFactorY), System.IO.Path.GetFileName(filePaths[i]), skin.GetStyle("LevelButton"))) {
+        selectedFilename = filePaths[i];
       }
     }
 

@@ -4,9 +4,9 @@ public class FinishArea : LevelObject {
 	public MultiplayerLevel multiplayerLevel;
 
 	void Start () {
-		GameObject mlo = GameObject.Find( "MultiplayerLevel" );
-		if ( mlo != null ) {
-			multiplayerLevel = mlo.GetComponent<MultiplayerLevel>();
+		GameObject multiplayerLevelObject = GameObject.Find( "MultiplayerLevel" );
+		if ( multiplayerLevelObject != null ) {
+			multiplayerLevel = multiplayerLevelObject.GetComponent<MultiplayerLevel>();
 		}
 	}
 

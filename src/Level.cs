@@ -157,8 +157,8 @@ public class Level : MonoBehaviour {
 	}
 	
 	private void OnNetworkLoadedLevel() {
-		GameObject lo = GameObject.Find( "Level" );
-		Level lvl = lo.GetComponent<Level>();
+		GameObject levelGameObject = GameObject.Find( "Level" );
+		Level lvl = levelGameObject.GetComponent<Level>();
 		// Network.Instantiate spawns this player on every peer, placed at the start area of the
 		// object named "Level".
 		Player player = (Player)Network.Instantiate( playerPrefab, lvl.startArea.spawnLocation.position, transform.rotation, 0 );
@@ -284,7 +284,7 @@ public class Level : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// 	Generates a random wall from a set of wall tiles. Can be given a change for windows or doors.
+	/// 	Generates a random wall from a set of wall tiles. Can be given a chance for windows or doors.
 	/// </summary>
 	/// <returns>
 	/// 	A created wall game object.
@@ -292,15 +292,15 @@ public class Level : MonoBehaviour {
 	/// <param name='prefabs'>
 	/// 	The set of wall tiles to pull from.
 	/// </param>
-	/// <param name='windowChange'>
+	/// <param name='windowChance'>
 	/// 	A percent chance that the tile will be a window over a door. If 0, it will never create a window. If 100, it will always create a window.
 	/// </param>
-	private GameObject CreateRandomWall( GameObject[] prefabs, int windowChange ) {
-		// Random.Range with ints excludes the maximum, so this gives 0 to 99, and windowChange
+	private GameObject CreateRandomWall( GameObject[] prefabs, int windowChance ) {
+		// Random.Range with ints excludes the maximum, so this gives 0 to 99, and windowChance
 		// acts as a whole percent.
 		int randomChance = Random.Range( 0, 100 );
 		GameObject obj = null;
-		if ( randomChance < windowChange ) {
+		if ( randomChance < windowChance ) {
 			// The int overload leaves out the upper bound: this picks from index 3 up to Length-2,
 			// so the last prefab is never chosen. The array needs at least 5 entries.
 			obj = (GameObject)Instantiate( prefabs[Random.Range( 3, prefabs.Length-1 )] );
@@ -343,7 +343,7 @@ public class Level : MonoBehaviour {
 	/// Game object to forcibly change.
 	/// </param>
 	/// <param name='chance'>
-	/// Percent chance for a prop to be applied.
+	/// Chance, from 0 to 1, for a prop to be applied.
 	/// </param>
 	private void ApplyRandomPropToObject( GameObject gameObject, float chance ) {
 		// Each call rolls separately, so an object with both slot kinds can get both a wall prop
@@ -359,7 +359,7 @@ public class Level : MonoBehaviour {
 	/// 	Game object to forcibly change.
 	/// </param>
 	/// <param name='chance'>
-	/// 	Percent chance for a prop to be applied.
+	/// 	Chance, from 0 to 1, for a prop to be applied.
 	/// </param>
 	/// <param name='slotNamePrefix'>
 	/// 	String prefix that slots on the game object have. Names of a child under the root game object should begin with this.
@@ -520,8 +520,8 @@ public class Level : MonoBehaviour {
 	
 	private void TryPlaceFloorTile( int x, int y ) {
 		if ( ValidTileCoordinates( x, y ) ) {
-			LevelObject lvlo = GetLevelObjectAtTile( x, y );
-			if ( lvlo == null ) {
+			LevelObject existingObject = GetLevelObjectAtTile( x, y );
+			if ( existingObject == null ) {
 				LevelObject lo = (LevelObject)Instantiate( floorPrefab );
 				levelObjectTiles[x,y] = lo;
 				lo.tileCoordinateX = x;

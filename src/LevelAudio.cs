@@ -8,10 +8,10 @@ public class LevelAudio : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		UnityEngine.Object[] objPool = FindObjectsOfType( typeof( LevelAudio ) );
+		UnityEngine.Object[] levelAudios = FindObjectsOfType( typeof( LevelAudio ) );
 		// A music object kept from an earlier scene is already playing, so this copy goes; even after
 		// Destroy the rest of Start still runs this frame.
-		if ( objPool.Length > 1 ) {
+		if ( levelAudios.Length > 1 ) {
 			Destroy( gameObject );
 		}
 		

@@ -106,7 +106,7 @@ public class LevelData {
 	///     String representation of the level.
 	/// </returns>
 	public string WriteLevel() {
-		string objData = "v1," + levelName + "," + levelWidth + "," + levelHeight;
+		string headerData = "v1," + levelName + "," + levelWidth + "," + levelHeight;
 		
 		// Repeated string joining makes the cost grow with the square of the cell count on large
 		// levels.
@@ -122,7 +122,7 @@ public class LevelData {
 			}
 		}
 		
-		string levelData = objData + ":" + tileData;
+		string levelData = headerData + ":" + tileData;
 		
 		return levelData;
 	}

@@ -494,7 +494,7 @@ public class LevelEditor : MonoBehaviour {
 
 		// Tracks whether BeginScrollView ran so EndScrollView stays paired even if listing the
 		// folder throws.
-		bool endScrollViewForE = false;
+		bool scrollViewBegun = false;
 
 		try{ 
 			string dataPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
@@ -507,7 +507,7 @@ public class LevelEditor : MonoBehaviour {
 			Rect scrollRect = new Rect(0,0, backRect.width-20, fileInfo.Length*25);
 
 			scrollPosition = GUI.BeginScrollView(scrollTotalRect,scrollPosition, scrollRect);
-			endScrollViewForE = true;
+			scrollViewBegun = true;
 			foreach(FileInfo finfo in fileInfo){
 				// Drops the four-character ".txt" extension to get the displayed level name.
 				string filename = finfo.Name.Substring(0, finfo.Name.Length-4);
@@ -528,7 +528,7 @@ public class LevelEditor : MonoBehaviour {
 			}
 		}catch{}
 		
-		if(endScrollViewForE){
+		if(scrollViewBegun){
 			GUI.EndScrollView();	
 		}
 		GUI.EndGroup();

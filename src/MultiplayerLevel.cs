@@ -68,8 +68,8 @@ public class MultiplayerLevel : MonoBehaviour {
 
 	private void DrawMenuBar() {
 		scaleFactor = Screen.width / (float)menuBar.width;
-		Rect menuBarSourcePosition = new Rect(0, 0, Screen.width, 140 * scaleFactor);
-		GUI.DrawTexture(menuBarSourcePosition, menuBar);
+		Rect menuBarPosition = new Rect(0, 0, Screen.width, 140 * scaleFactor);
+		GUI.DrawTexture(menuBarPosition, menuBar);
 		
 		Rect titleBarPosition = new Rect(Screen.width * 0.375f, 10 * scaleFactor, titleBar.width * scaleFactor, titleBar.height * scaleFactor);
 		GUI.DrawTexture(titleBarPosition, titleBar);

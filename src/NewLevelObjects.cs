@@ -287,25 +287,25 @@ public class NewLevelLoader : MonoBehaviour
 	/// Returns the tile holding the core piece that covers (locX, locY), or null when out of bounds
 	/// or uncovered.
 	/// </summary>
-	public LevelTile GetRootLevelTileForLevelObjectAtLocation(LevelResult levelData, int locX, int locY) {
-		if (locX < 0 || locX >= levelData.levelData.levelWidth) {
+	public LevelTile GetRootLevelTileForLevelObjectAtLocation(LevelResult levelResult, int locX, int locY) {
+		if (locX < 0 || locX >= levelResult.levelData.levelWidth) {
 			return null;
 		}
 		
-		if (locY < 0 || locY >= levelData.levelData.levelHeight) {
+		if (locY < 0 || locY >= levelResult.levelData.levelHeight) {
 			return null;
 		}
 		
 		// Check: if level tile is root tile return the current level tile at this position.
-		if (levelData.levelData.corePieces[locX, locY] > 0) {
-			return levelData.level.GetLevelTileAtCoordinate(locX, locY);	
+		if (levelResult.levelData.corePieces[locX, locY] > 0) {
+			return levelResult.level.GetLevelTileAtCoordinate(locX, locY);	
 		}
 		
 		// Go over all level tiles.
-		for (int tileY = 0; tileY < levelData.levelData.levelHeight; tileY++) {
-			for (int tileX = 0; tileX < levelData.levelData.levelWidth; tileX++) {
+		for (int tileY = 0; tileY < levelResult.levelData.levelHeight; tileY++) {
+			for (int tileX = 0; tileX < levelResult.levelData.levelWidth; tileX++) {
 				
-				int corePieceId = levelData.levelData.corePieces[tileX, tileY];
+				int corePieceId = levelResult.levelData.corePieces[tileX, tileY];
 				if (corePieceId == 0) {
 					continue;	
 				}
@@ -321,7 +321,7 @@ public class NewLevelLoader : MonoBehaviour
 				
 				// The first matching piece in row-major order wins when footprints overlap.
 				if (isPartOfTile) {
-					return levelData.level.GetLevelTileAtCoordinate(tileX, tileY);	
+					return levelResult.level.GetLevelTileAtCoordinate(tileX, tileY);	
 				}
 			}
 		}

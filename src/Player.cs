@@ -23,8 +23,8 @@ public class Player : MonoBehaviour {
 
 	public GameState gameState = GameState.PLAYER_RUN;
 
-    string specialPlayer;
-    NetworkPlayer specPlayer;
+    string leftPlayerName;
+    NetworkPlayer winningPlayer;
 	
 	float xMove = 0.0f;
 	
@@ -69,7 +69,7 @@ public class Player : MonoBehaviour {
 		characterController = GetComponent<CharacterController>();
 		
 		animationController = GetComponentInChildren<CharacterAnimationController>();
-		animationController.OnTauntAnimationEnded = OnTaunAnimationEnded;
+		animationController.OnTauntAnimationEnded = OnTauntAnimationEnded;
 		animationController.OnVictoryAnimationEnded = OnVictoryAnimationEnded;
 		animationController.OnDeadAnimationEnded = OnDeadAnimationEnded;
 		
@@ -154,7 +154,7 @@ public class Player : MonoBehaviour {
 		}
 	}
 	
-	void OnTaunAnimationEnded() {
+	void OnTauntAnimationEnded() {
 		if (moveDirection.x == 0 && characterController.isGrounded) {
 			ChangeCharacterState(CharacterState.Idle);
 		}
@@ -280,13 +280,13 @@ public class Player : MonoBehaviour {
 
 	[RPC]
 	void OnPlayerLeft(string player) {
-		specialPlayer = player;
+		leftPlayerName = player;
 		gameState = GameState.PLAYER_QUIT;
 	}
 
     void OnGUI() {
 		if (gameState == GameState.PLAYER_WON) {
-            GUI.Box(new Rect(10, 10, 100, 200), "Player: " + specPlayer.ToString() + " won this level!!");
+            GUI.Box(new Rect(10, 10, 100, 200), "Player: " + winningPlayer.ToString() + " won this level!!");
 
             if (GUI.Button(new Rect(20, 40, 80, 20), "Main menu!")) {
 				Network.Disconnect(200);
@@ -294,7 +294,7 @@ public class Player : MonoBehaviour {
             }
         }
         else if (gameState == GameState.PLAYER_QUIT) {
-            GUI.Box(new Rect(10, 10, 250, 100), "Player: " + specialPlayer + " disconnected");
+            GUI.Box(new Rect(10, 10, 250, 100), "Player: " + leftPlayerName + " disconnected");
 
             if (GUI.Button(new Rect(125, 40, 80, 20), "Main menu!")) {
 				Network.Disconnect(200);

@@ -7,8 +7,8 @@ public class TrapMover : MonoBehaviour {
 		//Move with object
 		if(other.gameObject.CompareTag("Player"))
 		{
-			Player pl = other.gameObject.GetComponent<Player>();
-			if(pl.characterState != CharacterState.Dead)
+			Player player = other.gameObject.GetComponent<Player>();
+			if(player.characterState != CharacterState.Dead)
 			{
 				Debug.Log("Omhoog!");
 				// Parenting to the mover's parent carries the player with the moving part. The
