@@ -249,9 +249,7 @@ public class Chat: MonoBehaviour {
     foreach (string message in chatHistory) {
       GUIStyle curStyle = GUI.skin.GetStyle("label");
       float wrapWidth = (chatWindow.width-30)*guiScale.x;
-      float temp = curStyle.CalcHeight(new GUIContent( message ), wrapWidth);
-
-      height += temp;
+      height += curStyle.CalcHeight(new GUIContent( message ), wrapWidth);
     }
     
     return height;

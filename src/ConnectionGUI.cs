@@ -188,10 +188,9 @@ public class ConnectionGUI : MonoBehaviour {
             // LoadLevel before the new one.
             Network.RemoveRPCsInGroup(0);
             Network.RemoveRPCsInGroup(1);
-            string levelDataToSend = levelData;
             // AllBuffered also runs LoadLevel on the host itself. The pre-increment advances the
             // prefix and sends the new one, which LoadLevel keeps as the last.
-            networkView.RPC("LoadLevel", RPCMode.AllBuffered, levelDataToSend, ++lastLevelPrefix);
+            networkView.RPC("LoadLevel", RPCMode.AllBuffered, levelData, ++lastLevelPrefix);
           }
         }
       }

@@ -25,8 +25,7 @@ public class GUIBox : MonoBehaviour {
 			innerSize.height = inner.height - 23 * guiScale.y;
 		}
 		
-		Vector2 result = GUI.BeginScrollView(inner, scrollPosition, innerSize);
-		return result;
+		return GUI.BeginScrollView(inner, scrollPosition, innerSize);
 	}
 	
 	public static string GUITextField(Vector2 position, string text, Texture2D texture) {
@@ -35,8 +34,7 @@ public class GUIBox : MonoBehaviour {
 		// The text field is inset 10 px left and 6 px top, so the width and height shrink by 24
 		// and 12 to fit inside the frame.
 		Rect inner = new Rect((position.x + 10) * guiScale.x, (position.y + 6) * guiScale.y, (texture.width - 24) * guiScale.x, (texture.height - 12) * guiScale.y);
-		string result = GUI.TextField(inner, text);
-		return result;
+		return GUI.TextField(inner, text);
 	}
 	
 	public static Rect GUIDrawTexture(Vector2 position, Texture2D texture) {

@@ -122,8 +122,6 @@ public class LevelData {
 			}
 		}
 		
-		string levelData = headerData + ":" + tileData;
-		
-		return levelData;
+		return headerData + ":" + tileData;
 	}
 }

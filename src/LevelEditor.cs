@@ -368,7 +368,7 @@ public class LevelEditor : MonoBehaviour {
 	void DrawMenuBar(){
 		// Everything in the menu bar scales with screen width relative to the menu bar texture; at
 		// 1920 px screen and 1920 px texture the factor is 1.
-		scaleFactor = (float)Screen.width/(float)menuBar.width;
+		scaleFactor = (float)Screen.width/menuBar.width;
 		// This overwrites the panel rect used for hit testing, so clicks anywhere across the bar's
 		// full width count as over a panel.
 		topLeftPanelRect = new Rect(0, 0, Screen.width, 140*scaleFactor);
@@ -427,7 +427,7 @@ public class LevelEditor : MonoBehaviour {
 	}
 	
 	void DrawToolBox(){
-		scaleFactor = (float)Screen.width/(float)menuBar.width;
+		scaleFactor = (float)Screen.width/menuBar.width;
 		rightPanelRect = new Rect(Screen.width - toolbox.width * scaleFactor, 
 		                          200*scaleFactor, 
 		                          toolbox.width*scaleFactor, 
@@ -459,10 +459,10 @@ public class LevelEditor : MonoBehaviour {
 			int x = y%3;
 			int row = y/3;
 
-			Rect iconRect = new Rect(10 + (x*((float)currentIcon[0].width * scaleFactor) + x*10), 
-			                         60 + (row*((float)currentIcon[0].height * scaleFactor) + row*10), 
-			                         ((float)currentIcon[0].width * scaleFactor), 
-			                         ((float)currentIcon[0].height * scaleFactor));
+			Rect iconRect = new Rect(10 + (x*(currentIcon[0].width * scaleFactor) + x*10), 
+			                         60 + (row*(currentIcon[0].height * scaleFactor) + row*10), 
+			                         (currentIcon[0].width * scaleFactor), 
+			                         (currentIcon[0].height * scaleFactor));
 
 			if(DrawButton(iconRect, currentIcon)){
 				SelectLevelObject(levelLoader.levelObjects[i]);
@@ -476,7 +476,7 @@ public class LevelEditor : MonoBehaviour {
 
 
 	void DrawLoadingPanel(){
-		scaleFactor = (float)Screen.width/(float)menuBar.width;
+		scaleFactor = (float)Screen.width/menuBar.width;
 		Rect backRect = new Rect((Screen.width - toolbox.width* scaleFactor)/2, 200*scaleFactor, toolbox.width*scaleFactor, toolbox.height*scaleFactor);
 
 		GUI.BeginGroup(backRect);

@@ -191,7 +191,7 @@ public class Lobby : MonoBehaviour
 	}
 	
 	void DrawMain() {
-		// Do not center buttons, since all button widths must be uniform across #
+		// Do not center buttons, since all button widths must be uniform across
 		// screen sizes (i.e. laid out for 1920x1080.)
 		if(GUIBox.GUIDrawButton(new Vector2(785, 623), textures["btnHost"], textures["btnHostActive"])) {
 			this.lobbyMode = LobbyMode.CreateServer;
@@ -337,7 +337,7 @@ public class Lobby : MonoBehaviour
 		
 		// Copied into a list so it can be sorted by PlayerData's own ordering; row position comes
 		// from the index in this sorted list.
-		List<PlayerData> playerDataObjects = new List<PlayerData>((IEnumerable<PlayerData>)allPlayerData.Values);
+		List<PlayerData> playerDataObjects = new List<PlayerData>(allPlayerData.Values);
 		
 		playerDataObjects.Sort();
 		

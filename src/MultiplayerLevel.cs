@@ -152,8 +152,7 @@ public class MultiplayerLevel : MonoBehaviour {
 	}
 
 	private bool IsValidTrapIndex(int trapIndex) {
-		ICollection levelObjects = levelLoader.levelObjects;
-		return levelObjects != null && trapIndex >= 0 && trapIndex < levelObjects.Count;
+		return levelLoader.levelObjects != null && trapIndex >= 0 && trapIndex < levelLoader.levelObjects.Length;
 	}
 
 	private void DrawScoreBoard() {

@@ -66,8 +66,7 @@ public class NewLevelLoader : MonoBehaviour
 	/// index throws.
 	/// </summary>
 	GameObject CreateRandomGameObject(GameObject[] prefabs) {
-		GameObject result = (GameObject) Instantiate(prefabs[UnityEngine.Random.Range(0, prefabs.Length)]);
-		return result;
+		return (GameObject) Instantiate(prefabs[UnityEngine.Random.Range(0, prefabs.Length)]);
 	}
 	
 	/// <summary>
@@ -273,14 +272,12 @@ public class NewLevelLoader : MonoBehaviour
 			}
 		}
 		
-		LevelResult result = CreateLevel(levelData);
-		return result;
+		return CreateLevel(levelData);
 	}
 	
 	public LevelResult LoadLevel(string levelString) {
 		LevelData levelData = LevelData.LoadLevel(levelString);
-		LevelResult result = CreateLevel(levelData);
-		return result;
+		return CreateLevel(levelData);
 	}
 	
 	/// <summary>
